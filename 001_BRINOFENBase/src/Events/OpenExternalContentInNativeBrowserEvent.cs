@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace BRINOFEN.Base.Events
+{
+    /// <summary>
+    /// Payload is a string; nothing in the event itself checks it.
+    /// </summary>
+    public class OpenExternalContentInNativeBrowserEvent : PubSubEvent<string>
+    {
+    }
+}

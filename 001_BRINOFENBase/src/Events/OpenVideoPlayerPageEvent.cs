@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace BRINOFEN.Base.Events
+{
+    /// <summary>
+    /// Internal to this assembly; payload is a plain string.
+    /// </summary>
+    class OpenVideoPlayerPageEvent : PubSubEvent<string>
+    {
+    }
+}

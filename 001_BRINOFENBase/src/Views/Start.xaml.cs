@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Xamarin.Forms.Xaml;
+
+namespace BRINOFEN.Base.Views
+{
+    [XamlFilePath("Views\\Start.xaml")]
+    public partial class Start : ContentPage
+    {
+        public Start()
+        {
+            // Loads the XAML layout; named elements stay null until this runs.
+            InitializeComponent();
+        }
+    }
+}
