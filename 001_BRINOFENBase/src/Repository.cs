@@ -6,19 +6,12 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using BRINOFEN.Base.Commands;
-using BRINOFEN.Base.DataService;
-using BRINOFEN.Base.DataService.Interfaces;
-using BRINOFEN.Base.DataService.Services;
-using BRINOFEN.Base.Helper;
 using BRINOFEN.Base.Models;
 using BRINOFEN.Base.Models.Content.Learning;
 using BRINOFEN.Base.Models.Enums;
 using BRINOFEN.Base.Models.Logging;
 using BRINOFEN.Base.Models.Profile;
 using BRINOFEN.Base.Models.Structure;
-using BRINOFEN.Base.Models.WebServices;
-using BRINOFEN.Base.Resources;
 using Image = BRINOFEN.Base.Models.Structure.Image;
 
 namespace BRINOFEN.Base

@@ -1,6 +1,5 @@
 using BRINOFEN.Base.Models.Content.Learning;
 using Prism.Events;
-using BRINOFEN.Base.Interfaces.Core;
 
 namespace BRINOFEN.Base.Events
 {

@@ -1,4 +1,3 @@
-using BRINOFEN.Base.Models.Locator;
 using Prism.Events;
 
 namespace BRINOFEN.Base.Events

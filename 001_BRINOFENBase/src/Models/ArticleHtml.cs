@@ -6,7 +6,6 @@ using BRINOFEN.Base.Messages;
 using Prism.Events;
 using System.Linq;
 using BRINOFEN.Base.Infrastructure;
-using BRINOFEN.Base.Dialog;
 using BRINOFEN.Base.Events;
 using BRINOFEN.Base.Models.Content;
 using System.Globalization;
@@ -71,6 +70,7 @@ namespace BRINOFEN.Base.Models
         }
         public bool MyProperty { get; set; }
         public bool IsFreeContent { get; set; }
+        [SQLite.Ignore]
         public MXWebView Myself { get; set; }
 
         /// <summary>

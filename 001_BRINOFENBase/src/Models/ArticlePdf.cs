@@ -2,7 +2,6 @@ using BRINOFEN.Base.CustomRenderers;
 using Prism.Events;
 using System.Linq;
 using Xamarin.Forms;
-using BRINOFEN.Base.InettService;
 using BRINOFEN.Base.Events;
 
 namespace BRINOFEN.Base.Models

@@ -1,5 +1,4 @@
 using System;
-using BRINOFEN.Base.EducationalEventCalendarNS;
 using BRINOFEN.Base.Models.Content;
 using Xamarin.Forms;
 
@@ -10,6 +9,7 @@ namespace BRINOFEN.Base.Models
     /// </summary>
     public abstract class NodeBase : IContentNode, IContent
     {
+        [SQLite.PrimaryKey]
         public string Id { get; set; }
         public bool IsFreeContent { get; set; }
         public string PublishedDate { get; set; }

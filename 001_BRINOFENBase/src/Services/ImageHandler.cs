@@ -1,4 +1,3 @@
-using FFImageLoading.Transformations;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

@@ -12,7 +12,6 @@ using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Prism.Events;
 using BRINOFEN.Base.Services.UserData;
-using BRINOFEN.Base.Services.Settings;
 
 namespace PELLATIA
 {
@@ -20,6 +19,13 @@ namespace PELLATIA
     {
         public App() : this(null) {}
         public App(IPlatformInitializer initializer) : base(initializer) {}
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterSingleton<Repository>();
+            containerRegistry.RegisterSingleton<InAppPurchaseService>();
+            containerRegistry.RegisterSingleton<IErrorLog, ErrorLogService>();
+        }
 
         private ContentManager _contentManager;
         /// <summary>

@@ -1,7 +1,6 @@
 using BRINOFEN.Base.Events;
 using BRINOFEN.Base.Models.Analytic;
 using BRINOFEN.Base.Models.Auth;
-using BRINOFEN.Base.Models.Notifications;
 using BRINOFEN.Base.Services;
 using BRINOFEN.Base.Services.Interfaces;
 using Prism.Commands;

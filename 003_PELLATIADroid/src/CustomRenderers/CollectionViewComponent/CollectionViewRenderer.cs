@@ -13,7 +13,6 @@ using BRINOFEN.Base.Entities;
 using BRINOFEN.Base.Infrastructure;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using ListView = BRINOFEN.Base.CustomRenderers.ListView;
 using CollectionView = BRINOFEN.Base.CustomRenderers.CollectionView;
 
 namespace PELLATIA.Droid.CustomRenderers.CollectionViewComponent

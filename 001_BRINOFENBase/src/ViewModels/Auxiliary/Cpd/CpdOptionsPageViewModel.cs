@@ -1,4 +1,3 @@
-using BRINOFEN.Base.Constants;
 using BRINOFEN.Base.Messages;
 using BRINOFEN.Base.Models.Content.Learning;
 using BRINOFEN.Base.Services.Interfaces;

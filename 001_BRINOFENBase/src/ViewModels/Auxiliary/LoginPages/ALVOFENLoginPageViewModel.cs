@@ -1,5 +1,4 @@
 using Prism;
-using Prism.AppModel;
 using Prism.Commands;
 using Prism.Services;
 using Prism.Events;
@@ -9,7 +8,6 @@ using BRINOFEN.Base.Services.Interfaces;
 using BRINOFEN.Base.Models.Profile;
 using System.Collections.Generic;
 using BRINOFEN.Base.Models.Auth;
-using BRINOFEN.Base.Models.Events;
 using BRINOFEN.Base.ViewModels.MasterDetailRoot;
 using System.Windows.Input;
 using System;

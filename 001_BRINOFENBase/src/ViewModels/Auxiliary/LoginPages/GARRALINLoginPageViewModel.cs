@@ -1,5 +1,4 @@
 using Prism;
-using Prism.AppModel;
 using Prism.Commands;
 using Prism.Services;
 using Prism.Events;
@@ -8,7 +7,6 @@ using Xamarin.Forms;
 using BRINOFEN.Base.Services.Interfaces;
 using BRINOFEN.Base.Models.Profile;
 using BRINOFEN.Base.Models.Auth;
-using BRINOFEN.Base.Models.Events;
 using BRINOFEN.Base.ViewModels.MasterDetailRoot;
 using System;
 

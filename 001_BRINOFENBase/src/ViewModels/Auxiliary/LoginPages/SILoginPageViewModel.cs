@@ -2,12 +2,10 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;
 using Prism.Services;
-using BRINOFEN.Base.Constants;
 using BRINOFEN.Base.Models.Analytic;
 using BRINOFEN.Base.Models.Auth;
 using BRINOFEN.Base.Models.Profile;
 using BRINOFEN.Base.Services.Interfaces;
-using BRINOFEN.Base.Utils;
 using BRINOFEN.Base.ViewModels.MasterDetailRoot;
 using Newtonsoft.Json;
 using System;
@@ -239,6 +237,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
         public string pdp { get; set; }
         public string pld { get; set; }
         public string hl { get; set; }
+        public string brivolin { get; set; }
     }
 
     public class MembershipCardData

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BRINOFEN.Base.Processors;
 
 namespace BRINOFEN.Base.Views.Auxiliary.LoginPages
 {

@@ -1,0 +1,7 @@
+using Prism.Events;
+
+namespace BRINOFEN.Base.Events
+{
+    public class ReloadCarouselContentEvent : PubSubEvent<bool>
+    { }
+}

@@ -1,0 +1,9 @@
+using SQLite;
+
+namespace BRINOFEN.Base
+{
+    public interface ISQLiteService
+    {
+        SQLiteConnection GetConnection();
+    }
+}

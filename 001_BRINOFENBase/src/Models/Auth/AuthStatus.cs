@@ -1,0 +1,10 @@
+namespace BRINOFEN.Base.Models.Auth
+{
+    public class AuthStatus
+    {
+        public enum StatusTypes
+        {
+            LIVE = 1
+        }
+    }
+}

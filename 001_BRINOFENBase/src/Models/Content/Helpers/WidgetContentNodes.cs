@@ -1,0 +1,6 @@
+namespace BRINOFEN.Base.Models.Content.Helpers
+{
+    public class WidgetContentNodes
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace BRINOFEN.Base.Models.Content
+{
+    public interface IContent
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace BRINOFEN.Base.Models.Content.Learning
+{
+    public class Form
+    {
+        public string Id { get; set; }
+        public string FormType { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using SQLite;
+
+namespace BRINOFEN.Base.Models.Content.Learning
+{
+    [Table("MCQTest")]
+    public class McqTest
+    {
+        public string ArticleId { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace BRINOFEN.Base.Models.Enums
+{
+    public enum ContentPublishingType
+    {
+        None,
+        IssueBased,
+        IssueBasedTOC,
+        TagBased
+    }
+}

@@ -1,0 +1,7 @@
+namespace BRINOFEN.Base.Models.Enums
+{
+    public enum MenuMode
+    {
+        Root
+    }
+}

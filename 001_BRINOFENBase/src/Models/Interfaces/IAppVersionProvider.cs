@@ -1,0 +1,7 @@
+namespace BRINOFEN.Base.Models.Interfaces
+{
+    public interface IAppVersionProvider
+    {
+        string AppVersion { get; }
+    }
+}

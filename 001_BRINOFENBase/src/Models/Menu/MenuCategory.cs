@@ -1,0 +1,6 @@
+namespace BRINOFEN.Base.Models.Menu
+{
+    public class MenuCategory
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace BRINOFEN.Base.Models
+{
+    public enum UserStatus
+    {
+        Active = 1
+    }
+}

@@ -1,0 +1,8 @@
+namespace BRINOFEN.Base.Models.Util
+{
+    public class QustionIdAndText
+    {
+        public string Id { get; set; }
+        public string Text { get; set; }
+    }
+}

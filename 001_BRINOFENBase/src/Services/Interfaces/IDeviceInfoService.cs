@@ -1,0 +1,7 @@
+namespace BRINOFEN.Base.Services.Interfaces
+{
+    public interface IDeviceInfoService
+    {
+        string GetDeviceName();
+    }
+}

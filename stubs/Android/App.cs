@@ -1,0 +1,103 @@
+// Stand-in for Android.App: application, activity and service contexts, notifications and manifest attributes.
+using System;
+using Android.Content;
+using Android.Graphics.Drawables;
+using Android.OS;
+
+namespace Android.App
+{
+    public class Application : ContextWrapper
+    {
+        static Application current;
+        public static Context Context => current ??= new Application();
+    }
+
+    public class Activity : ContextWrapper
+    {
+        // AppCompat themes have no framework action bar.
+        public ActionBar ActionBar { get; }
+
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
+        protected virtual void OnStart() { }
+        protected virtual void OnPause() { }
+        protected virtual void OnResume() { }
+        internal void PerformCreate(Bundle b) => OnCreate(b);
+        internal void PerformStart() => OnStart();
+        internal void PerformPause() => OnPause();
+        internal void PerformResume() => OnResume();
+    }
+
+    // The system's side of the activity lifecycle: the host calls these, as Android does.
+    public class Instrumentation
+    {
+        public void CallActivityOnCreate(Activity activity, Bundle icicle) => activity.PerformCreate(icicle);
+        public void CallActivityOnStart(Activity activity) => activity.PerformStart();
+        public void CallActivityOnPause(Activity activity) => activity.PerformPause();
+        public void CallActivityOnResume(Activity activity) => activity.PerformResume();
+    }
+
+    public abstract class ActionBar
+    {
+        public abstract void SetIcon(Drawable icon);
+        public abstract void SetDisplayShowTitleEnabled(bool showTitle);
+    }
+
+    public class Service : ContextWrapper { }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public bool MainLauncher { get; set; }
+        public string Label { get; set; }
+        public string Theme { get; set; }
+        public string Icon { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ServiceAttribute : Attribute
+    {
+        public bool Exported { get; set; }
+        public bool Enabled { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions) => Actions = actions;
+        public string[] Actions { get; }
+    }
+
+    [Flags]
+    public enum PendingIntentFlags { OneShot = 0x40000000 }
+
+    public class PendingIntent : Java.Lang.Object
+    {
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent();
+    }
+
+    public class Notification : Java.Lang.Object
+    {
+        internal string Title, Text;
+
+        public class Builder
+        {
+            readonly Notification n = new Notification();
+            public Builder(Context context) { }
+            public Builder SetSmallIcon(int icon) => this;
+            public Builder SetContentTitle(string title) { n.Title = title; return this; }
+            public Builder SetContentText(string text) { n.Text = text; return this; }
+            public Builder SetAutoCancel(bool autoCancel) => this;
+            public Builder SetContentIntent(PendingIntent intent) => this;
+            public Notification Build() => n;
+        }
+    }
+
+    public class NotificationManager
+    {
+        static readonly NotificationManager instance = new NotificationManager();
+        public static NotificationManager FromContext(Context context) => instance;
+        // The device's notification shade is its standard output.
+        public void Notify(int id, Notification notification) =>
+            Console.WriteLine($"Notification {id}: {notification.Title}: {notification.Text}");
+    }
+}

@@ -1,0 +1,97 @@
+// Stand-in for the Android device itself: starts the app's MainLauncher activity, runs its main loop and logs each page shown.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Android.App;
+using Android.OS;
+using Xamarin.Forms;
+
+namespace Android.StandIn
+{
+    public static class Host
+    {
+        static readonly Instrumentation system = new Instrumentation();
+        static Page mainPage, shown;
+
+        public static Activity Activity { get; private set; }
+
+        public static Activity Start(Assembly app)
+        {
+            Looper.Clear();
+            mainPage = shown = null;
+            var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            Activity = (Activity)System.Activator.CreateInstance(launcher);
+            system.CallActivityOnCreate(Activity, null);
+            system.CallActivityOnStart(Activity);
+            RunPending();
+            return Activity;
+        }
+
+        // The app goes to the background and returns to the foreground.
+        public static void Resume()
+        {
+            system.CallActivityOnPause(Activity);
+            system.CallActivityOnResume(Activity);
+            RunPending();
+        }
+
+        public static Page ShownPage => shown;
+
+        // Runs the main loop until the condition holds or the time is up; returns the condition.
+        public static bool RunUntil(Func<bool> done, double seconds = 20)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done())
+            {
+                if (clock.Elapsed.TotalSeconds > seconds) return false;
+                if (RunPending() == 0) Thread.Sleep(10);
+            }
+            return true;
+        }
+
+        public static int RunPending()
+        {
+            var ran = Looper.RunPending();
+            var main = Xamarin.Forms.Application.Current?.MainPage;
+            if (main != mainPage)
+            {
+                mainPage?.SendDisappearing();
+                mainPage = main;
+                main?.SendAppearing();
+            }
+            var top = Visible(main);
+            if (top != shown)
+            {
+                shown = top;
+                if (top != null) Console.WriteLine($"Page shown: {top.GetType().FullName} \"{top.Title}\"");
+            }
+            return ran;
+        }
+
+        static Page Visible(Page page)
+        {
+            if (page == null) return null;
+            if (page.Navigation.ModalStack.Count > 0) return Visible(page.Navigation.ModalStack.Last());
+            return page switch
+            {
+                MasterDetailPage md => Visible(md.IsPresented ? md.Master : md.Detail),
+                NavigationPage nav => Visible(nav.CurrentPage),
+                _ => page
+            };
+        }
+
+        // The device: starts the app named on the command line; a line "resume" on standard input brings it back to the foreground.
+        public static void Main(string[] args)
+        {
+            Start(Assembly.Load(args[0]));
+            var commands = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            new Thread(() => { string line; while ((line = Console.ReadLine()) != null) commands.Enqueue(line.Trim()); }) { IsBackground = true }.Start();
+            while (true)
+            {
+                RunUntil(() => !commands.IsEmpty, 1);
+                if (commands.TryDequeue(out var command) && command == "resume") Resume();
+            }
+        }
+    }
+}
