@@ -1066,6 +1066,13 @@ namespace BRINOFEN.Base
             return await baseRepoAsync.GetQueryAsync<UserContent>(query);
         }
 
+        // Synced records the user deleted: the server has to learn of them.
+        public List<UserContent> GetDeletedUserContent(string userId)
+        {
+            using var connection = DependencyService.Get<ISQLiteService>().GetConnection();
+            return connection.Query<UserContent>("SELECT * FROM UserContent WHERE UserId = ? AND Deleted = 1 AND Id NOT LIKE '-%'", userId);
+        }
+
         public async Task<bool> UpdateUserPermissionListAsync(string userId, string permissionList)
         {
             var query = "UPDATE User SET PermissionList = '" + EscapeSql(permissionList) + "' WHERE Id = '" + userId + "'";

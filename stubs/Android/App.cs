@@ -1,8 +1,11 @@
 // Stand-in for Android.App: application, activity and service contexts, notifications and manifest attributes.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Graphics.Drawables;
 using Android.OS;
+using Android.Service.Notification;
 
 namespace Android.App
 {
@@ -72,12 +75,16 @@ namespace Android.App
 
     public class PendingIntent : Java.Lang.Object
     {
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent();
+        PendingIntent(Intent intent) => Intent = intent;
+        // The intent that the system holds for it and sends when it fires.
+        public Intent Intent { get; }
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
     }
 
     public class Notification : Java.Lang.Object
     {
         internal string Title, Text;
+        public PendingIntent ContentIntent { get; internal set; }
 
         public class Builder
         {
@@ -87,7 +94,7 @@ namespace Android.App
             public Builder SetContentTitle(string title) { n.Title = title; return this; }
             public Builder SetContentText(string text) { n.Text = text; return this; }
             public Builder SetAutoCancel(bool autoCancel) => this;
-            public Builder SetContentIntent(PendingIntent intent) => this;
+            public Builder SetContentIntent(PendingIntent intent) { n.ContentIntent = intent; return this; }
             public Notification Build() => n;
         }
     }
@@ -95,9 +102,26 @@ namespace Android.App
     public class NotificationManager
     {
         static readonly NotificationManager instance = new NotificationManager();
+        readonly Dictionary<int, Notification> shown = new Dictionary<int, Notification>();
         public static NotificationManager FromContext(Context context) => instance;
-        // The device's notification shade is its standard output.
-        public void Notify(int id, Notification notification) =>
+
+        // The notification shade: a notification replaces the one with its id; each is also logged.
+        public void Notify(int id, Notification notification)
+        {
+            shown[id] = notification;
             Console.WriteLine($"Notification {id}: {notification.Title}: {notification.Text}");
+        }
+
+        public StatusBarNotification[] GetActiveNotifications() => shown.Select(p => new StatusBarNotification(p.Key, p.Value)).ToArray();
+    }
+}
+
+namespace Android.Service.Notification
+{
+    public class StatusBarNotification : Java.Lang.Object
+    {
+        internal StatusBarNotification(int id, App.Notification notification) { Id = id; Notification = notification; }
+        public int Id { get; }
+        public App.Notification Notification { get; }
     }
 }

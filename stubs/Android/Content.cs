@@ -1,8 +1,10 @@
 // Stand-in for Android.Content, Android.Content.Res and Android.Content.PM: contexts, intents, resources, package info.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 using Android.Content.PM;
 using Android.Content.Res;
 
@@ -17,7 +19,7 @@ namespace Android.Content
         public Resources Resources => resources;
         public Resources.Theme Theme { get; } = new Resources.Theme();
         public PackageManager PackageManager { get; } = new PackageManager();
-        public string PackageName => Resources.App.GetName().Name;
+        public string PackageName => (string)Resources.Manifest.Attribute("package");
 
         // Android's /data/data/<package>/files: ANDROID_FILES_DIR, else the user's local data folder.
         public Java.IO.File FilesDir => new Java.IO.File(Directory.CreateDirectory(Environment.GetEnvironmentVariable("ANDROID_FILES_DIR")
@@ -34,9 +36,18 @@ namespace Android.Content
 
     public class Intent : Java.Lang.Object
     {
-        public Intent(Context context, Type type) { }
+        readonly Dictionary<string, string> extras = new Dictionary<string, string>();
+        public Intent(Context context, Type type) => Component = new ComponentName(context.PackageName, type.FullName);
+        public ComponentName Component { get; }
         public Intent AddFlags(ActivityFlags flags) => this;
-        public Intent PutExtra(string name, string value) => this;
+        public Intent PutExtra(string name, string value) { extras[name] = value; return this; }
+        public string GetStringExtra(string name) => extras.GetValueOrDefault(name);
+    }
+
+    public class ComponentName : Java.Lang.Object
+    {
+        public ComponentName(string pkg, string cls) => ClassName = cls;
+        public string ClassName { get; }
     }
 }
 
@@ -50,8 +61,8 @@ namespace Android.Content.Res
 
     public class ColorStateList
     {
-        readonly Graphics.Color color;
-        ColorStateList(Graphics.Color c) => color = c;
+        ColorStateList(Graphics.Color c) => DefaultColor = c;
+        public int DefaultColor { get; }
         public static ColorStateList ValueOf(Graphics.Color color) => new ColorStateList(color);
     }
 
@@ -77,6 +88,8 @@ namespace Android.Content.Res
 
         internal static int GetId(string kind, string name) => (int)Designer(kind).GetField(name).GetValue(null);
 
+        internal static XElement Manifest => XElement.Load(Path.Combine(Path.GetDirectoryName(App.Location), "AndroidManifest.xml"));
+
         internal static string LayoutFile(int id) => Path.Combine(
             Path.GetDirectoryName(App.Location), "Resources", "layout", GetName("Layout", id) + ".xml");
     }
@@ -86,14 +99,13 @@ namespace Android.Content.PM
 {
     public class PackageManager
     {
-        // Version name and code come from the app assembly's version, as a build takes them into the manifest.
+        // The only installed package is the app: its manifest gives version name and code.
         public PackageInfo GetPackageInfo(string packageName, int flags)
         {
-            var asm = AppDomain.CurrentDomain.GetAssemblies()
-                .FirstOrDefault(a => string.Equals(a.GetName().Name, packageName, StringComparison.OrdinalIgnoreCase))
-                ?? throw new ArgumentException("Package not found: " + packageName);
-            var v = asm.GetName().Version;
-            return new PackageInfo { VersionName = v.Major + "." + v.Minor, VersionCode = v.Build };
+            XNamespace a = "http://schemas.android.com/apk/res/android";
+            var m = Resources.Manifest;
+            if ((string)m.Attribute("package") != packageName) throw new ArgumentException("Package not found: " + packageName);
+            return new PackageInfo { VersionName = (string)m.Attribute(a + "versionName"), VersionCode = (int)m.Attribute(a + "versionCode") };
         }
     }
 

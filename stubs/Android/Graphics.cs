@@ -18,7 +18,12 @@ namespace Android.Graphics
     {
         readonly string path;
         Typeface(string path) => this.path = path;
-        public static Typeface CreateFromAsset(AssetManager mgr, string path) => new Typeface(path);
+        // As on Android, a missing font asset fails here.
+        public static Typeface CreateFromAsset(AssetManager mgr, string path)
+        {
+            mgr.Open(path).Dispose();
+            return new Typeface(path);
+        }
     }
 
     public enum TypefaceStyle { Normal = 0, Bold = 1 }

@@ -6,6 +6,7 @@ using System.Threading;
 using Android.App;
 using Android.OS;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 
 namespace Android.StandIn
 {
@@ -16,10 +17,14 @@ namespace Android.StandIn
 
         public static Activity Activity { get; private set; }
 
+        // No network (airplane mode): the connectivity service reports no active network. Cleared by Start.
+        public static bool Offline { get; set; }
+
         public static Activity Start(Assembly app)
         {
             Looper.Clear();
             mainPage = shown = null;
+            Offline = false;
             var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             Activity = (Activity)System.Activator.CreateInstance(launcher);
             system.CallActivityOnCreate(Activity, null);
@@ -60,7 +65,8 @@ namespace Android.StandIn
                 mainPage = main;
                 main?.SendAppearing();
             }
-            var top = Visible(main);
+            if (main != null) foreach (var page in main.Navigation.ModalStack.Prepend(main)) Render(page);
+            var top = Visible(main?.Navigation.ModalStack.LastOrDefault() ?? main);
             if (top != shown)
             {
                 shown = top;
@@ -69,10 +75,25 @@ namespace Android.StandIn
             return ran;
         }
 
+        // The platform's part: each element on screen whose type has a registered renderer gets one, which then follows it.
+        static void Render(Element element)
+        {
+            if (element is VisualElement v && Platform.GetRenderer(v) == null && Platform.CreateRenderer(v) is IVisualElementRenderer r)
+                Platform.SetRenderer(v, r);
+            foreach (var child in ((IElementController)element).LogicalChildren) Render(child);
+        }
+
+        // A push message arrives: Firebase hands it to the app's service that declares the messaging event.
+        public static void Push(Bundle message)
+        {
+            var service = Activity.GetType().Assembly.GetTypes().First(t => t.GetCustomAttributes<IntentFilterAttribute>()
+                .Any(f => f.Actions.Contains("com.google.firebase.MESSAGING_EVENT")));
+            ((Firebase.Messaging.FirebaseMessagingService)System.Activator.CreateInstance(service)).OnMessageReceived(new Firebase.Messaging.RemoteMessage(message));
+        }
+
         static Page Visible(Page page)
         {
             if (page == null) return null;
-            if (page.Navigation.ModalStack.Count > 0) return Visible(page.Navigation.ModalStack.Last());
             return page switch
             {
                 MasterDetailPage md => Visible(md.IsPresented ? md.Master : md.Detail),
@@ -81,7 +102,8 @@ namespace Android.StandIn
             };
         }
 
-        // The device: starts the app named on the command line; a line "resume" on standard input brings it back to the foreground.
+        // The device: starts the app named on the command line; a line "resume" on standard input brings it back to the foreground,
+        // "offline" and "online" switch the network.
         public static void Main(string[] args)
         {
             Start(Assembly.Load(args[0]));
@@ -90,7 +112,9 @@ namespace Android.StandIn
             while (true)
             {
                 RunUntil(() => !commands.IsEmpty, 1);
-                if (commands.TryDequeue(out var command) && command == "resume") Resume();
+                if (!commands.TryDequeue(out var command)) continue;
+                if (command == "resume") Resume();
+                if (command == "offline" || command == "online") Offline = command == "offline";
             }
         }
     }

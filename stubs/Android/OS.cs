@@ -11,6 +11,8 @@ namespace Android.OS
     {
         readonly Dictionary<string, string> values = new Dictionary<string, string>();
         public void PutString(string key, string value) => values[key] = value;
+        public string GetString(string key) => values.GetValueOrDefault(key);
+        public ICollection<string> KeySet() => values.Keys;
         public override string ToString() => string.Join(", ", values.Select(kv => kv.Key + "=" + kv.Value));
     }
 
@@ -74,8 +76,9 @@ namespace Android.Net
 {
     public class ConnectivityManager : Java.Lang.Object
     {
-        // Connected while any interface of this machine is up (the loopback one carries the test servers).
-        public NetworkInfo ActiveNetworkInfo =>
+        // Connected while the device is not offline (StandIn.Host.Offline) and any interface of this machine is up
+        // (the loopback one carries the test servers).
+        public NetworkInfo ActiveNetworkInfo => !StandIn.Host.Offline &&
             NetworkInterface.GetAllNetworkInterfaces().Any(i => i.OperationalStatus == OperationalStatus.Up) ? new NetworkInfo() : null;
     }
 

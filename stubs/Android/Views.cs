@@ -29,6 +29,12 @@ namespace Android.Views
         public event EventHandler<TouchEventArgs> Touch;
         public event EventHandler<ScrollChangeEventArgs> ScrollChange;
 
+        public bool PerformClick()
+        {
+            Click?.Invoke(this, EventArgs.Empty);
+            return Click != null;
+        }
+
         public T FindViewById<T>(int id) where T : View => (T)Find(id);
         internal virtual View Find(int id) => Id == id ? this : null;
 
@@ -52,6 +58,7 @@ namespace Android.Views
 
         public ViewGroup(Context context) : base(context) { }
 
+        public View GetChildAt(int index) => children[index];
         internal void AddView(View child) => children.Add(child);
         internal void RemoveAllViews() => children.Clear();
         public void SetClipToPadding(bool clipToPadding) { }

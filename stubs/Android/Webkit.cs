@@ -6,14 +6,13 @@ namespace Android.Webkit
 {
     public class WebView : ViewGroup
     {
-        WebViewClient client;
-        string url;
-
         public WebView(Context context) : base(context) { }
 
         public WebSettings Settings { get; } = new WebSettings();
-        public void SetWebViewClient(WebViewClient client) => this.client = client;
-        public void LoadUrl(string url) => this.url = url;
+        public WebViewClient WebViewClient { get; private set; }
+        public string Url { get; private set; }
+        public void SetWebViewClient(WebViewClient client) => WebViewClient = client;
+        public void LoadUrl(string url) => Url = url;
         // There is no script engine, so the callback is never answered.
         public void EvaluateJavascript(string script, IValueCallback resultCallback) { }
     }

@@ -13,14 +13,19 @@ namespace Android.Widget
         public TextView(Context context) : base(context) { }
 
         public string Text { get; set; }
-        public void SetMaxLines(int maxLines) { }
-        public void SetMinLines(int minLines) { }
-        public void SetRawInputType(InputTypes type) { }
-        public void SetHintTextColor(ColorStateList colors) { }
-        public void SetHintTextColor(Color color) { }
+        public int MaxLines { get; private set; }
+        public int MinLines { get; private set; }
+        public InputTypes InputType { get; private set; }
+        public ColorStateList HintTextColors { get; private set; }
+        public int CurrentTextColor { get; private set; }
+        public void SetMaxLines(int maxLines) => MaxLines = maxLines;
+        public void SetMinLines(int minLines) => MinLines = minLines;
+        public void SetRawInputType(InputTypes type) => InputType = type;
+        public void SetHintTextColor(ColorStateList colors) => HintTextColors = colors;
+        public void SetHintTextColor(Color color) => HintTextColors = ColorStateList.ValueOf(color);
         public void SetTypeface(Typeface tf, TypefaceStyle style) { }
         public void SetAllCaps(bool allCaps) { }
-        public void SetTextColor(Color color) { }
+        public void SetTextColor(Color color) => CurrentTextColor = color;
     }
 
     public class EditText : TextView

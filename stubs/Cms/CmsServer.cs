@@ -49,6 +49,8 @@ public static class CmsServer
 			await File.AppendAllTextAsync(Path.Combine(dataDir, "errorlog.txt"), body + Environment.NewLine);
 			return Results.Ok();
 		});
+		app.MapAuth(dataDir);
+		app.MapUserData(dataDir);
 		return app;
 	}
 

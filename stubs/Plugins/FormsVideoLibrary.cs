@@ -1,4 +1,4 @@
-// Stand-in for the FormsVideoLibrary sample (not served here): video sources.
+// Stand-in for the FormsVideoLibrary sample (not served here): video sources and the player view.
 using Xamarin.Forms;
 
 namespace FormsVideoLibrary
@@ -11,5 +11,16 @@ namespace FormsVideoLibrary
     public class UriVideoSource : VideoSource
     {
         public string Uri { get; set; }
+    }
+
+    public class VideoPlayer : View
+    {
+        public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(VideoSource), typeof(VideoPlayer));
+
+        public VideoSource Source
+        {
+            get => (VideoSource)GetValue(SourceProperty);
+            set => SetValue(SourceProperty, value);
+        }
     }
 }

@@ -18,3 +18,16 @@ namespace Prism.Mvvm
         }
     }
 }
+
+namespace Prism.Mvvm
+{
+    public static class ViewModelLocator
+    {
+        public static readonly Xamarin.Forms.BindableProperty AutowireViewModelProperty =
+            Xamarin.Forms.BindableProperty.CreateAttached("AutowireViewModel", typeof(bool?), typeof(ViewModelLocator), null,
+                propertyChanged: (view, _, value) => { if ((bool?)value == true) Navigation.PageNavigationService.Autowire((Xamarin.Forms.Page)view); });
+
+        public static bool? GetAutowireViewModel(Xamarin.Forms.BindableObject view) => (bool?)view.GetValue(AutowireViewModelProperty);
+        public static void SetAutowireViewModel(Xamarin.Forms.BindableObject view, bool? value) => view.SetValue(AutowireViewModelProperty, value);
+    }
+}

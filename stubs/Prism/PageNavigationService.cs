@@ -146,6 +146,17 @@ namespace Prism.Navigation
         {
             var page = (Page)Activator.CreateInstance(type);
             Names.Add(page, name);
+            Wire(page);
+            return page;
+        }
+
+        // ViewModelLocator.AutowireViewModel: a page built inside another page's XAML gets its view model the same way.
+        internal static void Autowire(Page page) =>
+            new PageNavigationService((UnityContainerExtension)((PrismApplication)Application.Current).Container, page).Wire(page);
+
+        void Wire(Page page)
+        {
+            var type = page.GetType();
             if (!_container.ViewModels.TryGetValue(type, out var viewModel))
             {
                 var vmName = type.FullName.Replace(".Views.", ".ViewModels.");
@@ -154,7 +165,6 @@ namespace Prism.Navigation
             if (viewModel != null)
                 page.BindingContext = _container.Container.Resolve(viewModel,
                     new DependencyOverride(typeof(INavigationService), new PageNavigationService(_container, page)));
-            return page;
         }
 
         internal static void Call<T>(Page page, Action<T> action)

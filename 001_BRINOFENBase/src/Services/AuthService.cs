@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using BRINOFEN.Base.Models.Auth;
 using BRINOFEN.Base.Services.Interfaces;
+using Newtonsoft.Json;
 using Prism.Events;
 using Prism.Navigation;
 using Prism.Services;
@@ -32,10 +33,10 @@ namespace BRINOFEN.Base.Services
 			_errorLog = errorLog;
 		}
 
-		// Not written yet: no server call, so no response.
-		public Task<AuthResponse> AuthenticateAndAuthorizeUser(string credentialOne, string credentialTwo) => Task.FromResult<AuthResponse>(null);
+		public Task<AuthResponse> AuthenticateAndAuthorizeUser(string credentialOne, string credentialTwo) =>
+			new HttpService(_errorLog, _contentRepository).AuthUser(ServiceUrl.Get("AUTH_URL"), JsonConvert.SerializeObject(new { Username = credentialOne, Password = credentialTwo }));
 
-		// Not written yet: no server call, so no status.
-		public Task<UserStatusResponse> CheckUserStatus(string userId, string userToken) => Task.FromResult<UserStatusResponse>(null);
+		public Task<UserStatusResponse> CheckUserStatus(string userId, string userToken) =>
+			new HttpService(_errorLog, _contentRepository).CheckUserStatus(ServiceUrl.Get("AUTH_USER_STATUS_URL"), JsonConvert.SerializeObject(new { UserId = userId, UserToken = userToken }));
 	}
 }

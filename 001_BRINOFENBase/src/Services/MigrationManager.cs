@@ -21,9 +21,9 @@ namespace BRINOFEN.Base.Services
 			"CREATE TABLE IF NOT EXISTS Widget (Id TEXT PRIMARY KEY, Name TEXT, StyleProperties TEXT, ClassName TEXT, DataQuery TEXT)",
 			"CREATE TABLE IF NOT EXISTS Image (Id TEXT PRIMARY KEY, ParentId TEXT, Location TEXT, Caption TEXT)",
 			"CREATE TABLE IF NOT EXISTS ContentReferences (ParentId TEXT, ReferenceId TEXT, Text TEXT, UNIQUE (ParentId, ReferenceId))",
-			"CREATE TABLE IF NOT EXISTS UserContent (Id TEXT PRIMARY KEY, UserId TEXT, ArticleId TEXT, ContentType TEXT, Deleted INTEGER DEFAULT 0, UpdateDate TEXT)",
-			"CREATE TABLE IF NOT EXISTS MCQTest (ArticleId TEXT)",
-			"CREATE TABLE IF NOT EXISTS Form (Id TEXT PRIMARY KEY, FormType TEXT)",
+			"CREATE TABLE IF NOT EXISTS UserContent (Id TEXT PRIMARY KEY, UserId TEXT, ArticleId TEXT, ContentType TEXT, Deleted INTEGER DEFAULT 0, UpdateDate TEXT, Content TEXT)",
+			"CREATE TABLE IF NOT EXISTS MCQTest (ArticleId TEXT, QuestionIds TEXT)",
+			"CREATE TABLE IF NOT EXISTS Form (Id TEXT PRIMARY KEY, FormType TEXT, QuestionIds TEXT)",
 			"CREATE TABLE IF NOT EXISTS FormQuestion (Id TEXT PRIMARY KEY, InputType TEXT, QuestionText TEXT, Options TEXT)",
 			"CREATE TABLE IF NOT EXISTS User (Id TEXT PRIMARY KEY, IsAuthorized INTEGER DEFAULT 0, IsCurrentUser INTEGER DEFAULT 0, LastAuth TEXT, UserToken TEXT, UserEmail TEXT, RpsMembershipId TEXT, LoginType TEXT, PermissionList TEXT, CPDYear TEXT, ActiveCPDYear TEXT)",
 			"CREATE TABLE IF NOT EXISTS ErrorLog (Id INTEGER PRIMARY KEY AUTOINCREMENT, ExceptionMessage TEXT, StackTrace TEXT, DateStamp TEXT, AppId TEXT)"

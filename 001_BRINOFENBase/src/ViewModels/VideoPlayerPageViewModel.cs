@@ -11,7 +11,7 @@ namespace BRINOFEN.Base.ViewModels
     /// Plays a video whose link arrives as the "videoLink" navigation parameter. Without that
     /// parameter, VideoSource stays null.
     /// </summary>
-    public class VideoPlayerPageViewModel : BindableBase, INavigationAware
+    public class VideoPlayerPageViewModel : BindableBase, INavigationAware, IInitialize
     {
         private readonly INavigationService _navigationService;
         private readonly IDeviceInfo _deviceInfo;

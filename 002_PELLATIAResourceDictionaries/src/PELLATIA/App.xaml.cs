@@ -25,6 +25,31 @@ namespace PELLATIA
             containerRegistry.RegisterSingleton<Repository>();
             containerRegistry.RegisterSingleton<InAppPurchaseService>();
             containerRegistry.RegisterSingleton<IErrorLog, ErrorLogService>();
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Template>("Template");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.VideoPlayerPage>("VideoPlayerPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Auxiliary.AudioPlayerPage.AudioPlayerPage>("AudioPlayerPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Web.ExternalWebContentPage>("ExternalWebContentPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Content.ViewReferencePopupPage>("ViewReferencePopupPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Content.ImageGalleryPage>("ImageGalleryPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.MasterDetailRoot.InitialDataLoadingPage>("InitialDataLoadingPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.MasterDetailRoot.MXMasterDetailPage>("MXMasterDetailPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.MasterDetailRoot.BaseNavigationPage>("BaseNavigationPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Content.MasterCarousel>("MasterCarousel");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.SettingsPage>("SettingsPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.ManageLocalDownloads>("ManageLocalDownloads");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.NoConnectionPage>("NoConnectionPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Start>("Start");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Auxiliary.User.EditProfilePage>("EditProfilePage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Auxiliary.User.ChangeCPDYearPage>("ChangeCPDYearPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Auxiliary.MemberCardPages.BeltaTixMemberCardPage>("MemberCardPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Auxiliary.RateAppPopupPage>("RateAppPopupPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Auxiliary.Cpd.CpdOptionsPage>("CpdOptionsPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Auxiliary.Cpd.GenericFormPage>("GenericFormPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Auxiliary.Cpd.McqPage, BRINOFEN.Base.ViewModels.Auxiliary.Cpd.GenericFormPageViewModel>("McqPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Auxiliary.Cpd.TextEditorPage>("TextEditorPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Auxiliary.Cpd.SelectListPage>("SelectListPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.Auxiliary.LoginPages.PELLATIALoginPage>("LoginPage");
+            containerRegistry.RegisterForNavigation<BRINOFEN.Base.Views.GenericInfoPage>("GenericInfoPage");
         }
 
         private ContentManager _contentManager;
@@ -84,6 +109,7 @@ namespace PELLATIA
             base.OnStart();
 
             DoAppSpecificOperations(true);
+            StartupUserContentSyncService();
 
             AppCenter.Start("ios={ios-app-secret};android={android-app-secret};", typeof(Analytics), typeof(Crashes));
 

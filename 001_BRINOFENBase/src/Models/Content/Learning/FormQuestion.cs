@@ -1,8 +1,12 @@
+using BRINOFEN.Base.Models.Util;
+
 namespace BRINOFEN.Base.Models.Content.Learning
 {
-    public class FormQuestion
+    /// <summary>
+    /// A form field; the inherited Text holds the user's answer (not a column).
+    /// </summary>
+    public class FormQuestion : QustionIdAndText
     {
-        public string Id { get; set; }
         public string InputType { get; set; }
         public string QuestionText { get; set; }
         public string Options { get; set; }

@@ -6,5 +6,7 @@ namespace BRINOFEN.Base.Models.Content.Learning
     public class McqTest
     {
         public string ArticleId { get; set; }
+        // FormQuestion ids of the test, comma separated.
+        public string QuestionIds { get; set; }
     }
 }

@@ -14,5 +14,7 @@ namespace BRINOFEN.Base.Models.Content.Learning
         public string ContentType { get; set; }
         public bool Deleted { get; set; }
         public string UpdateDate { get; set; }
+        // The record's payload as JSON (for a form: its questions with their answers, and the CPD points).
+        public string Content { get; set; }
     }
 }

@@ -6,7 +6,7 @@ using Xamarin.Forms;
 
 namespace BRINOFEN.Base.ViewModels.Auxiliary.AudioPlayerPage
 {
-    public class AudioPlayerPageViewModel : BindableBase, INavigationAware, INavigatedAware
+    public class AudioPlayerPageViewModel : BindableBase, INavigationAware, INavigatedAware, IInitialize
     {
         // ---------------------------------------
         // Private Variables 

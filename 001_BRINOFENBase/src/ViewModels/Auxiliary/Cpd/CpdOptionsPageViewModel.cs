@@ -15,7 +15,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.Cpd
         #region Pagination and Parameters
 
         public const string PAGE_NAME = "CpdOptionsPage";
-        public const string KEY_ARTICLE_ID = " key_article_id";
+        public const string KEY_ARTICLE_ID = "key_article_id";
 
         private readonly Repository contentRepository;
 

@@ -1,0 +1,173 @@
+using System;
+using System.Collections.ObjectModel;
+using BRINOFEN.Base.Events;
+using BRINOFEN.Base.Infrastructure;
+using BRINOFEN.Base.Messages;
+using BRINOFEN.Base.Models;
+using BRINOFEN.Base.ViewModels.MasterDetailRoot;
+using Prism.Events;
+using Prism.Navigation;
+using Xamarin.Forms;
+
+namespace BRINOFEN.Base.ViewModels.Content
+{
+	/// <summary>
+	/// Carousel of the child nodes of a folder (nodeId, or the parent of goToarticleId), and the pages its articles open.
+	/// </summary>
+	public class MasterCarouselViewModel : BaseViewModel
+	{
+		private readonly Repository _contentRepository;
+		private readonly IEventAggregator _eventAggregator;
+		private string _nodeId;
+		private ObservableCollection<NodeBase> _items = new ObservableCollection<NodeBase>();
+		private int _position;
+
+		public MasterCarouselViewModel(INavigationService navigationService, Repository contentRepository, IEventAggregator eventAggregator)
+			: base(navigationService)
+		{
+			_contentRepository = contentRepository;
+			_eventAggregator = eventAggregator;
+
+			_eventAggregator.GetEvent<OpenVideoPlayerPageEvent>().Subscribe(link => Open("VideoPlayerPage", "videoLink", link));
+			_eventAggregator.GetEvent<LoadExternalWebContentEvent>().Subscribe(url => Open("ExternalWebContentPage", "url", url));
+			_eventAggregator.GetEvent<OpenExternalContentInNativeBrowserEvent>().Subscribe(HandleOpenInNativeBrowser);
+			_eventAggregator.GetEvent<LoadReferenceEvent>().Subscribe(HandleLoadReference);
+			_eventAggregator.GetEvent<OpenImageGalleryEvent>().Subscribe(HandleOpenImageGallery);
+			_eventAggregator.GetEvent<SetCarouselPositionByIndexEvent>().Subscribe(HandleSetPosition);
+			_eventAggregator.GetEvent<ReloadCarouselContentEvent>().Subscribe(_ => LoadItems(Items.Count > Position ? Items[Position].Id : null));
+			_eventAggregator.GetEvent<ShouldGestureBeEnabledInsideCarousel>().Subscribe(PublishGesture);
+		}
+
+		public ObservableCollection<NodeBase> Items
+		{
+			get { return _items; }
+			set { SetProperty(ref _items, value); }
+		}
+
+		public int Position
+		{
+			get { return _position; }
+			set
+			{
+				if (SetProperty(ref _position, value))
+				{
+					PublishGesture();
+					CheckAccess();
+				}
+			}
+		}
+
+		/// <summary>
+		/// nodeId "root" is the stored RootNodeId; positionNodeId or goToarticleId picks the item shown first.
+		/// </summary>
+		public override void Initialize(INavigationParameters parameters)
+		{
+			string positionNodeId = null;
+			if (parameters.ContainsKey("goToarticleId"))
+			{
+				positionNodeId = (string)parameters["goToarticleId"];
+				_nodeId = _contentRepository.GetParentFolderForNodeId(positionNodeId)?.Id;
+			}
+			else
+			{
+				_nodeId = (string)parameters["nodeId"];
+				if (_nodeId == MXConstants.ROOT_NODE)
+				{
+					_nodeId = _contentRepository.GetRootNodeId();
+				}
+				if (parameters.ContainsKey("positionNodeId"))
+				{
+					positionNodeId = (string)parameters["positionNodeId"];
+				}
+			}
+			Title = parameters.ContainsKey("nodeTitle") ? (string)parameters["nodeTitle"] : _contentRepository.GetFolderName(_nodeId)?.Name;
+			LoadItems(positionNodeId);
+		}
+
+		/// <summary>
+		/// Shown (again): the pages that guard themselves with these flags are closed.
+		/// </summary>
+		public override void OnNavigatedTo(INavigationParameters parameters)
+		{
+			Application.Current.Properties["IsExternalWebPageDisplayed"] = false;
+			Application.Current.Properties["IsReferencePoppOpen"] = false;
+			Application.Current.Properties["IsImageGalerryOpen"] = false;
+			PublishGesture();
+			CheckAccess();
+		}
+
+		private void LoadItems(string positionNodeId)
+		{
+			var fileAccessService = DependencyService.Get<IFileAccessService>();
+			var items = new ObservableCollection<NodeBase>();
+			_position = 0;
+			foreach (var child in _contentRepository.GetChildrenNodeIdAndTableName(_nodeId))
+			{
+				NodeBase node;
+				if (child.TableName == "Folder")
+				{
+					node = new FolderNode(child.NodeId, _contentRepository.GetFolderName(child.NodeId)?.Name, _eventAggregator);
+				}
+				else if (child.TableName == "ArticlePdf")
+				{
+					node = new ArticlePdf(child.NodeId, _eventAggregator, fileAccessService);
+				}
+				else
+				{
+					node = new ArticleHtml(child.NodeId, _eventAggregator, fileAccessService);
+					node.IsFreeContent = _contentRepository.GetArticleHtml(child.NodeId)?.IsFreeContent == true;
+				}
+				if (child.NodeId == positionNodeId)
+				{
+					_position = items.Count;
+				}
+				items.Add(node);
+			}
+			Items = items;
+		}
+
+		/// <summary>
+		/// Paid articles ask for a signed-in user (MXMasterDetailPageViewModel opens LoginPage).
+		/// </summary>
+		private void CheckAccess()
+		{
+			if (Position < Items.Count && !(Items[Position] is FolderNode))
+			{
+				_eventAggregator.GetEvent<AuthenticationRequiredEvent>().Publish(Items[Position].IsFreeContent);
+			}
+		}
+
+		private void PublishGesture()
+		{
+			_eventAggregator.GetEvent<ToggleIsGestureEnabledEvent>().Publish(new CarouselPositionMessage { CarouselPosition = Position });
+		}
+
+		private void HandleSetPosition(int index)
+		{
+			if (index >= 0 && index < Items.Count)
+			{
+				Position = index;
+			}
+		}
+
+		private async void Open(string page, string key, string value)
+		{
+			await _navigationService.NavigateAsync(page, new NavigationParameters { { key, value } });
+		}
+
+		private void HandleOpenInNativeBrowser(string link)
+		{
+			Device.OpenUri(new Uri(link));
+		}
+
+		private async void HandleLoadReference(LoadReferenceMessage message)
+		{
+			await _navigationService.NavigateAsync("ViewReferencePopupPage", new NavigationParameters { { "articleId", message.ArticleId }, { "referenceId", message.ReferenceId } });
+		}
+
+		private async void HandleOpenImageGallery(ImageGalleryArticleAndSelectedImageIdsMessage message)
+		{
+			await _navigationService.NavigateAsync("ImageGalleryPage", new NavigationParameters { { "articleId", message.ArticleId }, { "selectedImageId", message.SelectedImageId } });
+		}
+	}
+}

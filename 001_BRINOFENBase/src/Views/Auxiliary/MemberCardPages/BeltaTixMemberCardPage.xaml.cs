@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BRINOFEN.Base.Views.Auxiliary.MemberCardPages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class BeltaTixMemberCardPage : ContentPage
+    {
+        public BeltaTixMemberCardPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BRINOFEN.Base.Views
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class VideoPlayerPage : ContentPage
+	{
+		public VideoPlayerPage()
+		{
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using BRINOFEN.Base;
+using BRINOFEN.Base.CustomRenderers;
+using BRINOFEN.Base.Models.Profile;
+using BRINOFEN.Base.ViewModels;
+using BRINOFEN.Base.ViewModels.Content;
+using BRINOFEN.Base.ViewModels.MasterDetailRoot;
+using BRINOFEN.Base.ViewModels.Web;
+using BRINOFEN.Base.Views.Content;
+using BRINOFEN.Base.Views.Menu;
+using FormsVideoLibrary;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xunit;
+
+namespace PELLATIA.Tests
+{
+    public class MainAreaTests
+    {
+        // The first download brings issue 2 (whose only article is paid); issue 1 stays to be downloaded.
+        const string Article2 = "7d2e3f40-0201-4c8d-8e21-000000000201";
+
+        // A signed-in reader in the root carousel.
+        static void Reader(TestApp app)
+        {
+            app.Resolve<Repository>().SaveUserInfo(new AppUser { Id = "u1", IsCurrentUser = true, IsAuthorized = true });
+            StartTests.MainArea(app);
+        }
+
+        // Taps the menu's row of the root folder at index (0: issue 1, 1: issue 2).
+        static void OpenFromMenu(TestApp app, int index) =>
+            ((MenuPage)((MasterDetailPage)app.App.MainPage).Master).FindByName<ListView>("Nodes").NotifyRowTapped(index, null);
+
+        static MXWebView Article(TestApp app, string id)
+        {
+            Assert.True(app.RunUntil(() => app.Shown?.BindingContext is MasterCarouselViewModel c && c.Items.Count > c.Position
+                && c.Items[c.Position].Id == id && StartTests.All(app.Shown).OfType<MXWebView>().Any()));
+            return StartTests.All(app.Shown).OfType<MXWebView>().Single();
+        }
+
+        [Fact]
+        public void An_issue_from_the_menu_shows_its_article_and_each_special_link_opens_what_handles_it()
+        {
+            using var app = new TestApp();
+            Reader(app);
+            OpenFromMenu(app, 1);
+            var web = Article(app, Article2);
+            var source = (HtmlWebViewSource)web.Source;
+            Assert.Contains("class=\"font-regular\"", source.Html);
+            Assert.Equal("file:///android_asset/", source.BaseUrl);
+
+            var stdout = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            var popups = PopupNavigation.Instance.PopupStack;
+            var links = Regex.Matches(source.Html, "<a href=\"([^\"]+)\"");
+            Assert.Equal(7, links.Count);
+            foreach (Match link in links)
+            {
+                var url = link.Groups[1].Value;
+                web.SendLinkClicked(url);
+                Page opened = null;
+                Assert.True(app.RunUntil(() => (opened = popups.LastOrDefault() ?? (app.Shown is MasterCarousel ? null : app.Shown)) != null
+                    || output.ToString().Contains("Open URI: " + url)), url);
+                switch (opened?.BindingContext)
+                {
+                    case ViewReferencePopupPageViewModel reference:
+                        Assert.True(app.RunUntil(() => reference.PlainReferenceText != null));
+                        Assert.StartsWith(url[^1] + ". ", reference.PlainReferenceText);
+                        break;
+                    case ImageGalleryPageViewModel gallery:
+                        Assert.True(app.RunUntil(() => gallery.Images != null));
+                        Assert.EndsWith("/cover.png", gallery.Images[gallery.Position]);
+                        break;
+                    case VideoPlayerPageViewModel video:
+                        Assert.Equal(url.Substring("videoLink_".Length), ((UriVideoSource)video.VideoSource).Uri);
+                        break;
+                    case ExternalWebContentPageViewModel external:
+                        Assert.Equal(url, external.SourceUrl);
+                        break;
+                    case null:
+                        Assert.True(url.StartsWith("mailto:") || url.EndsWith(".pdf"), url);
+                        continue;
+                    default:
+                        throw new Exception(url + " opened " + opened);
+                }
+                StartTests.Button(opened, "Close").SendClicked();
+                Assert.True(app.RunUntil(() => popups.Count == 0 && app.Shown is MasterCarousel));
+            }
+            Console.SetOut(stdout);
+        }
+
+        [Fact]
+        public void A_paid_article_without_a_signed_in_user_opens_LoginPage()
+        {
+            using var app = new TestApp();
+            StartTests.MainArea(app);
+            OpenFromMenu(app, 1);
+            Assert.True(app.RunUntil(() => app.Shown?.BindingContext is BaseLoginPageViewModel));
+        }
+
+        [Fact]
+        public void Go_to_article_in_a_reference_popup_opens_a_new_main_area_at_that_article()
+        {
+            using var app = new TestApp();
+            Reader(app);
+            var slide = app.Shown.FindByName<ContentView>("Slide");
+            slide.GestureRecognizers.OfType<SwipeGestureRecognizer>().First().SendSwiped(slide, SwipeDirection.Left);
+            Assert.True(app.RunUntil(() => StartTests.All(app.Shown).OfType<Label>().Any(l => l.Text.StartsWith("Issue 2"))));
+            StartTests.All(app.Shown).OfType<ListView>().Single().NotifyRowTapped(0, null);
+            var main = app.App.MainPage;
+            Article(app, Article2).SendLinkClicked("localReference_ref2");
+            Assert.True(app.RunUntil(() => PopupNavigation.Instance.PopupStack.Count == 1));
+            StartTests.Button(PopupNavigation.Instance.PopupStack[0], "Go to article").SendClicked();
+
+            Assert.True(app.RunUntil(() => app.App.MainPage != main && PopupNavigation.Instance.PopupStack.Count == 0));
+            Article(app, Article2);
+            Assert.Equal("Issue 2 - January 13, 2025", app.Shown.Title);
+        }
+
+        [Fact]
+        public void A_text_size_chosen_in_settings_from_the_menu_reloads_the_article_with_it()
+        {
+            using var app = new TestApp();
+            Reader(app);
+            OpenFromMenu(app, 1);
+            Article(app, Article2);
+            StartTests.Button(((MasterDetailPage)app.App.MainPage).Master, "Settings").SendClicked();
+            Assert.True(app.RunUntil(() => app.Shown?.BindingContext is SettingsPageViewModel));
+            var settings = (SettingsPageViewModel)app.Shown.BindingContext;
+            settings.ChangeTextSize.Execute("font-large");
+            settings.ClosePage.Execute(null);
+
+            Assert.Contains("class=\"font-large\"", ((HtmlWebViewSource)Article(app, Article2).Source).Html);
+        }
+    }
+}
