@@ -112,6 +112,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             Application.Current = this.application = application;
             application.DescendantAdded += (s, e) => Show(e.Element);
+            application.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Show(application); };
             Show(application);
         }
 

@@ -25,6 +25,7 @@ namespace Android.StandIn
             Looper.Clear();
             mainPage = shown = null;
             Offline = false;
+            Xamarin.Forms.Forms.AlertAnswer = false;
             var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             Activity = (Activity)System.Activator.CreateInstance(launcher);
             system.CallActivityOnCreate(Activity, null);

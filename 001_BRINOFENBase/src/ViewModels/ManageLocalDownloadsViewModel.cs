@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using BRINOFEN.Base.Models.Structure;
 using BRINOFEN.Base.ViewModels.MasterDetailRoot;
 using Prism.Commands;
@@ -12,7 +13,7 @@ namespace BRINOFEN.Base.ViewModels
 	public class ManageLocalDownloadsViewModel : BaseViewModel
 	{
 		readonly Repository _contentRepository;
-		List<Folder> _issues;
+		List<Structure> _issues;
 
 		public ManageLocalDownloadsViewModel(INavigationService navigationService, Repository contentRepository) : base(navigationService)
 		{
@@ -23,15 +24,16 @@ namespace BRINOFEN.Base.ViewModels
 
 		public DelegateCommand ClosePage { get; }
 
-		public List<Folder> Issues
+		public List<Structure> Issues
 		{
 			get => _issues;
 			set => SetProperty(ref _issues, value);
 		}
 
-		public override async void Initialize(INavigationParameters parameters)
+		// The folders under the root whose content is on the device.
+		public override void Initialize(INavigationParameters parameters)
 		{
-			Issues = await _contentRepository.GetDownloadedMasterFoldersAsync();
+			Issues = _contentRepository.GetMenuItems(_contentRepository.GetRootNodeId()).Where(x => _contentRepository.GetFolderIsDownloaded(x.NodeId)).ToList();
 		}
 	}
 }
