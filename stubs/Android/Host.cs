@@ -103,8 +103,11 @@ namespace Android.StandIn
             };
         }
 
+        static T Find<T>(Element element, Func<T, bool> match) where T : Element =>
+            element is T found && match(found) ? found : ((IElementController)element).LogicalChildren.Select(c => Find(c, match)).FirstOrDefault(f => f != null);
+
         // The device: starts the app named on the command line; a line "resume" on standard input brings it back to the foreground,
-        // "offline" and "online" switch the network.
+        // "offline" and "online" switch the network, "tap TEXT" taps the button showing TEXT, "type PLACEHOLDER=TEXT" types into an entry.
         public static void Main(string[] args)
         {
             Start(Assembly.Load(args[0]));
@@ -116,6 +119,9 @@ namespace Android.StandIn
                 if (!commands.TryDequeue(out var command)) continue;
                 if (command == "resume") Resume();
                 if (command == "offline" || command == "online") Offline = command == "offline";
+                if (command.StartsWith("tap ") && shown != null) Find<Button>(shown, b => b.Text == command.Substring(4))?.SendClicked();
+                var typed = command.StartsWith("type ") && shown != null ? command.Substring(5).Split('=', 2) : null;
+                if (typed?.Length == 2 && Find<Entry>(shown, e => e.Placeholder == typed[0]) is Entry entry) entry.Text = typed[1];
             }
         }
     }
