@@ -70,6 +70,8 @@ namespace Android.StandIn
             var top = Visible(main?.Navigation.ModalStack.LastOrDefault() ?? main);
             if (top != shown)
             {
+                shown?.SendDisappearing();
+                top?.SendAppearing();
                 shown = top;
                 if (top != null) Console.WriteLine($"Page shown: {top.GetType().FullName} \"{top.Title}\"");
             }
@@ -107,7 +109,7 @@ namespace Android.StandIn
             element is T found && match(found) ? found : ((IElementController)element).LogicalChildren.Select(c => Find(c, match)).FirstOrDefault(f => f != null);
 
         // The device: starts the app named on the command line; a line "resume" on standard input brings it back to the foreground,
-        // "offline" and "online" switch the network, "tap TEXT" taps the button showing TEXT, "type PLACEHOLDER=TEXT" types into an entry.
+        // "offline" and "online" switch the network, "tap TEXT" taps the button showing TEXT, "type PLACEHOLDER=TEXT" types into an entry, "menu" opens the side menu.
         public static void Main(string[] args)
         {
             Start(Assembly.Load(args[0]));
@@ -119,6 +121,7 @@ namespace Android.StandIn
                 if (!commands.TryDequeue(out var command)) continue;
                 if (command == "resume") Resume();
                 if (command == "offline" || command == "online") Offline = command == "offline";
+                if (command == "menu" && Xamarin.Forms.Application.Current.MainPage is MasterDetailPage md) md.IsPresented = true;
                 if (command.StartsWith("tap ") && shown != null) Find<Button>(shown, b => b.Text == command.Substring(4))?.SendClicked();
                 var typed = command.StartsWith("type ") && shown != null ? command.Substring(5).Split('=', 2) : null;
                 if (typed?.Length == 2 && Find<Entry>(shown, e => e.Placeholder == typed[0]) is Entry entry) entry.Text = typed[1];

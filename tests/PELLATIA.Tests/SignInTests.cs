@@ -48,15 +48,12 @@ namespace PELLATIA.Tests
         public void Good_credentials_save_the_current_authorized_user_and_go_back_to_settings()
         {
             using var app = new TestApp();
-            var log = new StringWriter();
-            Console.SetOut(log);
             SignIn(app, Reader, "read-2026");
 
             Open<SettingsPageViewModel>(app);
             var user = app.Resolve<Repository>().GetCurrentUser();
             Assert.Equal(("8d3f2c1a-reader", true, "tok-reader-1"), (user.Id, user.IsAuthorized, user.UserToken));
-            Assert.Contains("Analytics event login: ", log.ToString());
-            Assert.Contains("successful_login", log.ToString());
+            Assert.Contains(Firebase.Analytics.FirebaseAnalytics.Events, e => e.Name == "login");
         }
 
         [Fact]

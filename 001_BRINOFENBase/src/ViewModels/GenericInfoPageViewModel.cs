@@ -8,7 +8,7 @@ namespace BRINOFEN.Base.ViewModels
 {
 	/// <summary>
 	/// A message (key_title, key_message) with up to two actions; an action opens its parameter: a
-	/// mailto address in the mail app, anything else as a web page.
+	/// web address as a web page, an e-mail address (with or without "mailto:") in the mail app.
 	/// </summary>
 	public class GenericInfoPageViewModel : BaseViewModel
 	{
@@ -46,9 +46,9 @@ namespace BRINOFEN.Base.ViewModels
 
 		async void DoOpenAction(string parameter)
 		{
-			if (parameter.StartsWith("mailto:"))
+			if (!parameter.StartsWith("http"))
 			{
-				Device.OpenUri(new Uri(parameter));
+				Device.OpenUri(new Uri(parameter.StartsWith("mailto:") ? parameter : "mailto:" + parameter));
 				return;
 			}
 			await _navigationService.NavigateAsync("ExternalWebContentPage", new NavigationParameters { { "url", parameter } });
