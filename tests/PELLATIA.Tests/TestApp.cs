@@ -52,6 +52,8 @@ namespace PELLATIA.Tests
 
         public bool RunUntil(Func<bool> done, double seconds = 20) => Host.RunUntil(done, seconds);
 
-        public void Dispose() => System.Threading.Tasks.Task.Run(() => cms?.StopAsync()).Wait();
+        public void StopCms() => System.Threading.Tasks.Task.Run(() => cms?.StopAsync()).Wait();
+
+        public void Dispose() => StopCms();
     }
 }

@@ -1,0 +1,59 @@
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Android.StandIn;
+using BRINOFEN.Base;
+using BRINOFEN.Base.ViewModels;
+using BRINOFEN.Base.ViewModels.Content;
+using SQLite;
+using Xunit;
+using static PELLATIA.Tests.SettingsTests;
+using static PELLATIA.Tests.StartTests;
+
+namespace PELLATIA.Tests
+{
+    public class ContentTests
+    {
+        static int Count(TestApp app, string table)
+        {
+            using var db = new SQLiteConnection(Path.Combine(app.FilesDir, "PELLATIA.db3"));
+            return db.ExecuteScalar<int>($"SELECT COUNT(*) FROM {table}");
+        }
+
+        [Fact]
+        public void First_start_downloads_the_sample_publication_and_the_next_start_opens_it_without_the_slides()
+        {
+            using var app = new TestApp();
+            MainArea(app);
+
+            Assert.Equal((3, 1, 1, 2), (Count(app, "Folder"), Count(app, "ArticleHtml"), Count(app, "Image"), Count(app, "ContentReferences")));
+            Assert.Equal("003a99c6-c990-4d1d-a981-0bc998d95fc6", app.Resolve<Repository>().GetRootNodeId());
+            Host.Start(typeof(PELLATIA.Droid.MainActivity).Assembly);
+            Assert.True(app.RunUntil(() => app.Shown?.BindingContext is MasterCarouselViewModel));
+        }
+
+        [Fact]
+        public void Check_for_update_brings_in_a_changed_article_and_with_the_server_down_fails_and_logs_the_error()
+        {
+            using var app = new TestApp();
+            MainArea(app);
+            var path = Path.Combine(app.DataDir, "content.json");
+            var content = JsonNode.Parse(File.ReadAllText(path));
+            var nodes = content["Nodes"].AsArray().Select(n => n["Row"]).ToList();
+            nodes.Single(r => (string)r["Id"] == "5b0c1d2e-0002-4a7b-9c10-000000000002")["UpdatedDate"] = "2025-01-20 08:00:00.000";
+            nodes.Single(r => (string)r["Id"] == "7d2e3f40-0201-4c8d-8e21-000000000201")["Name"] = "Ring road bridge reopens";
+            File.WriteAllText(path, content.ToJsonString());
+
+            Menu<SettingsPageViewModel>(app, "Settings");
+            Button(app.Shown, "Check for update").SendClicked();
+            Open<SettingsPageViewModel>(app, vm => vm.ContentUpdateMessage == "All content is up to date");
+            Assert.Equal("Ring road bridge reopens", app.Resolve<Repository>().GetArticleHtml("7d2e3f40-0201-4c8d-8e21-000000000201").Name);
+
+            app.StopCms();
+            var errors = Count(app, "ErrorLog");
+            Button(app.Shown, "Check for update").SendClicked();
+            Open<SettingsPageViewModel>(app, vm => vm.ContentUpdateMessage == "We couldn't update the content.");
+            Assert.True(Count(app, "ErrorLog") > errors);
+        }
+    }
+}
