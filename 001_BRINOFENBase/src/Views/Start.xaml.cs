@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BRINOFEN.Base.Views
 {
-    [XamlFilePath("Views\\Start.xaml")]
     public partial class Start : ContentPage
     {
         public Start()
