@@ -1,6 +1,5 @@
 using Android.App;
 using Android.OS;
-using BRINOFEN.Base;
 using BRINOFEN.Base.Models.Interfaces;
 using BRINOFEN.Base.Services.Interfaces;
 using PELLATIA.Droid.Services;

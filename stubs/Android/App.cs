@@ -53,7 +53,6 @@ namespace Android.App
         public bool MainLauncher { get; set; }
         public string Label { get; set; }
         public string Theme { get; set; }
-        public string Icon { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

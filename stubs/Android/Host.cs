@@ -26,6 +26,7 @@ namespace Android.StandIn
             mainPage = shown = null;
             Offline = false;
             Xamarin.Forms.Forms.AlertAnswer = false;
+            Firebase.Analytics.FirebaseAnalytics.Events.Clear();
             var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             Activity = (Activity)System.Activator.CreateInstance(launcher);
             system.CallActivityOnCreate(Activity, null);

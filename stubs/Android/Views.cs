@@ -72,7 +72,7 @@ namespace Android.Views
         }
     }
 
-    public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
+    public enum ViewStates { Visible = 0, Gone = 8 }
 
     public class MotionEvent
     {

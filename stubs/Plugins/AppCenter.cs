@@ -18,11 +18,8 @@ namespace Microsoft.AppCenter.Crashes
 {
     public static class Crashes
     {
-        public static readonly System.Collections.Generic.List<Exception> Tracked = new System.Collections.Generic.List<Exception>();
-
         public static void TrackError(Exception exception)
         {
-            Tracked.Add(exception);
             Console.WriteLine("Crashes: " + exception.Message);
         }
     }

@@ -6,7 +6,7 @@ namespace Plugin.StoreReview
 {
     public static class CrossStoreReview
     {
-        public static IStoreReview Current { get; set; } = new StoreReviewImplementation();
+        public static IStoreReview Current { get; } = new StoreReviewImplementation();
     }
 
     public interface IStoreReview

@@ -55,42 +55,48 @@ namespace PELLATIA.Tests
             var stdout = Console.Out;
             var output = new StringWriter();
             Console.SetOut(output);
-            var popups = PopupNavigation.Instance.PopupStack;
-            var links = Regex.Matches(source.Html, "<a href=\"([^\"]+)\"");
-            Assert.Equal(7, links.Count);
-            foreach (Match link in links)
+            try
             {
-                var url = link.Groups[1].Value;
-                web.SendLinkClicked(url);
-                Page opened = null;
-                Assert.True(app.RunUntil(() => (opened = popups.LastOrDefault() ?? (app.Shown is MasterCarousel ? null : app.Shown)) != null
-                    || output.ToString().Contains("Open URI: " + url)), url);
-                switch (opened?.BindingContext)
+                var popups = PopupNavigation.Instance.PopupStack;
+                var links = Regex.Matches(source.Html, "<a href=\"([^\"]+)\"");
+                Assert.Equal(7, links.Count);
+                foreach (Match link in links)
                 {
-                    case ViewReferencePopupPageViewModel reference:
-                        Assert.True(app.RunUntil(() => reference.PlainReferenceText != null));
-                        Assert.StartsWith(url[^1] + ". ", reference.PlainReferenceText);
-                        break;
-                    case ImageGalleryPageViewModel gallery:
-                        Assert.True(app.RunUntil(() => gallery.Images != null));
-                        Assert.EndsWith("/cover.png", gallery.Images[gallery.Position]);
-                        break;
-                    case VideoPlayerPageViewModel video:
-                        Assert.Equal(url.Substring("videoLink_".Length), ((UriVideoSource)video.VideoSource).Uri);
-                        break;
-                    case ExternalWebContentPageViewModel external:
-                        Assert.Equal(url, external.SourceUrl);
-                        break;
-                    case null:
-                        Assert.True(url.StartsWith("mailto:") || url.EndsWith(".pdf"), url);
-                        continue;
-                    default:
-                        throw new Exception(url + " opened " + opened);
+                    var url = link.Groups[1].Value;
+                    web.SendLinkClicked(url);
+                    Page opened = null;
+                    Assert.True(app.RunUntil(() => (opened = popups.LastOrDefault() ?? (app.Shown is MasterCarousel ? null : app.Shown)) != null
+                        || output.ToString().Contains("Open URI: " + url)), url);
+                    switch (opened?.BindingContext)
+                    {
+                        case ViewReferencePopupPageViewModel reference:
+                            Assert.True(app.RunUntil(() => reference.PlainReferenceText != null));
+                            Assert.StartsWith(url[^1] + ". ", reference.PlainReferenceText);
+                            break;
+                        case ImageGalleryPageViewModel gallery:
+                            Assert.True(app.RunUntil(() => gallery.Images != null));
+                            Assert.EndsWith("/cover.png", gallery.Images[gallery.Position]);
+                            break;
+                        case VideoPlayerPageViewModel video:
+                            Assert.Equal(url.Substring("videoLink_".Length), ((UriVideoSource)video.VideoSource).Uri);
+                            break;
+                        case ExternalWebContentPageViewModel external:
+                            Assert.Equal(url, external.SourceUrl);
+                            break;
+                        case null:
+                            Assert.True(url.StartsWith("mailto:") || url.EndsWith(".pdf"), url);
+                            continue;
+                        default:
+                            throw new Exception(url + " opened " + opened);
+                    }
+                    StartTests.Button(opened, "Close").SendClicked();
+                    Assert.True(app.RunUntil(() => popups.Count == 0 && app.Shown is MasterCarousel));
                 }
-                StartTests.Button(opened, "Close").SendClicked();
-                Assert.True(app.RunUntil(() => popups.Count == 0 && app.Shown is MasterCarousel));
             }
-            Console.SetOut(stdout);
+            finally
+            {
+                Console.SetOut(stdout);
+            }
         }
 
         [Fact]

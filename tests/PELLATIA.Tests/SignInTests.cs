@@ -89,7 +89,7 @@ namespace PELLATIA.Tests
         {
             using var app = new TestApp();
             OpenLogin(app);
-            Environment.SetEnvironmentVariable("CMS_BASE_URL", "http://127.0.0.1:9");
+            app.StopCms();
             Enter(app, Reader, "read-2026");
 
             Assert.StartsWith("We could not reach the server", Info(app, "").Message);

@@ -18,9 +18,10 @@ namespace PELLATIA.Tests
     {
         readonly WebApplication cms;
 
-        public TestApp(bool cmsRunning = true)
+        readonly string root = Directory.CreateTempSubdirectory("pellatia").FullName;
+
+        public TestApp()
         {
-            var root = Directory.CreateTempSubdirectory("pellatia").FullName;
             DataDir = Path.Combine(root, "cms");
             FilesDir = Path.Combine(root, "files");
             foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data"), "*", SearchOption.AllDirectories))
@@ -35,11 +36,8 @@ namespace PELLATIA.Tests
             listener.Stop();
             Environment.SetEnvironmentVariable("CMS_BASE_URL", "http://127.0.0.1:" + port);
             Environment.SetEnvironmentVariable("ANDROID_FILES_DIR", FilesDir);
-            if (cmsRunning)
-            {
-                cms = CmsServer.Create(new[] { "--port", port.ToString(), "--data", DataDir });
-                cms.StartAsync().Wait();
-            }
+            cms = CmsServer.Create(new[] { "--port", port.ToString(), "--data", DataDir });
+            cms.StartAsync().Wait();
             Host.Start(typeof(PELLATIA.Droid.MainActivity).Assembly);
         }
 
@@ -54,6 +52,10 @@ namespace PELLATIA.Tests
 
         public void StopCms() => System.Threading.Tasks.Task.Run(() => cms?.StopAsync()).Wait();
 
-        public void Dispose() => StopCms();
+        public void Dispose()
+        {
+            StopCms();
+            Directory.Delete(root, true);
+        }
     }
 }

@@ -4,7 +4,7 @@ using Xamarin.Forms;
 namespace BRINOFEN.Base.CustomRenderers
 {
 	/// <summary>
-	/// Shows the local PDF at Uri; a platform renderer reports link clicks through LinkClickedEvent.
+	/// Shows the local PDF at Uri; LinkClickedEvent is for a platform renderer to raise (003 has none).
 	/// </summary>
 	public class MXCustomPdfWebView : View
 	{

@@ -14,9 +14,6 @@ namespace BRINOFEN.Base.Services
 	public class AuthService
 	{
 		readonly Repository _contentRepository;
-		readonly IEventAggregator _eventAggregator;
-		readonly INavigationService _navigationService;
-		readonly IPageDialogService _dialogService;
 		readonly IErrorLog _errorLog;
 
 		public AuthService(Repository contentRepository, IEventAggregator eventAggregator, IErrorLog errorLog)
@@ -27,9 +24,6 @@ namespace BRINOFEN.Base.Services
 		public AuthService(Repository contentRepository, IEventAggregator eventAggregator, INavigationService navigationService, IPageDialogService dialogService, IErrorLog errorLog)
 		{
 			_contentRepository = contentRepository;
-			_eventAggregator = eventAggregator;
-			_navigationService = navigationService;
-			_dialogService = dialogService;
 			_errorLog = errorLog;
 		}
 

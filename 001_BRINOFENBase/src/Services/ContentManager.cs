@@ -23,8 +23,6 @@ namespace BRINOFEN.Base.Services
 
 		readonly Repository _contentRepository;
 		readonly IEventAggregator _eventAggregator;
-		readonly IAnalytics _analytics;
-		readonly IPageDialogService _dialogService;
 		readonly IErrorLog _errorLog;
 
 		public ContentManager(Repository contentRepository, IEventAggregator eventAggregator, IAnalytics analytics, IErrorLog errorLog)
@@ -36,8 +34,6 @@ namespace BRINOFEN.Base.Services
 		{
 			_contentRepository = contentRepository;
 			_eventAggregator = eventAggregator;
-			_analytics = analytics;
-			_dialogService = dialogService;
 			_errorLog = errorLog;
 		}
 
