@@ -1,4 +1,5 @@
-// Stand-in for Xamarin.Forms.Platform.Android: Forms.Init with the device's platform services, FormsAppCompatActivity, renderer bases.
+// Stand-in for Xamarin.Forms.Platform.Android: Forms.Init with the device's platform services, FormsAppCompatActivity, renderer bases
+// and the default WebView renderer.
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -17,6 +18,8 @@ using Android.Views;
 using Android.Widget;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.WebView), typeof(WebViewRenderer))]
 
 namespace Xamarin.Forms
 {
@@ -278,10 +281,64 @@ namespace Xamarin.Forms.Platform.Android
         protected override global::Android.Widget.ProgressBar CreateNativeControl() => new global::Android.Widget.ProgressBar(Context);
     }
 
-    public class WebViewRenderer : ViewRenderer<WebView, global::Android.Webkit.WebView>
+    // The platform's default renderer of Xamarin.Forms' WebView: loads its Source into a native web view whose client
+    // raises the element's Navigating (a link or page start, which may cancel it) and Navigated events.
+    public class WebViewRenderer : ViewRenderer<WebView, global::Android.Webkit.WebView>, IWebViewDelegate
     {
+        public const string AssetBaseUrl = "file:///android_asset/";
+
         public WebViewRenderer(Context context) : base(context) { }
         protected override global::Android.Webkit.WebView CreateNativeControl() => new global::Android.Webkit.WebView(Context);
+
+        protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement == null) return;
+            Control.SetWebViewClient(new FormsWebViewClient(this));
+            Element.Source?.Load(this);
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == WebView.SourceProperty.PropertyName) Element.Source?.Load(this);
+        }
+
+        public void LoadHtml(string html, string baseUrl) => Control.LoadDataWithBaseURL(baseUrl ?? AssetBaseUrl, html, "text/html", "UTF-8", null);
+        public void LoadUrl(string url) => Control.LoadUrl(url);
+
+        internal bool SendNavigatingCanceled(string url)
+        {
+            var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url);
+            ((IWebViewController)Element).SendNavigating(args);
+            return args.Cancel;
+        }
+
+        internal void SendNavigated(string url, WebNavigationResult result) =>
+            ((IWebViewController)Element).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url, result));
+    }
+
+    sealed class FormsWebViewClient : global::Android.Webkit.WebViewClient
+    {
+        readonly WebViewRenderer renderer;
+        WebNavigationResult result;
+
+        public FormsWebViewClient(WebViewRenderer renderer) => this.renderer = renderer;
+
+        public override bool ShouldOverrideUrlLoading(global::Android.Webkit.WebView view, string url) => renderer.SendNavigatingCanceled(url);
+
+        public override void OnPageStarted(global::Android.Webkit.WebView view, string url, global::Android.Graphics.Bitmap favicon)
+        {
+            result = WebNavigationResult.Success;
+            if (url != WebViewRenderer.AssetBaseUrl) renderer.SendNavigatingCanceled(url);
+        }
+
+        public override void OnReceivedError(global::Android.Webkit.WebView view, global::Android.Webkit.ClientError errorCode, string description, string failingUrl) =>
+            result = WebNavigationResult.Failure;
+
+        public override void OnPageFinished(global::Android.Webkit.WebView view, string url)
+        {
+            if (url != WebViewRenderer.AssetBaseUrl) renderer.SendNavigated(url, result);
+        }
     }
 
     public class NavigationRenderer : VisualElementRenderer<NavigationPage>

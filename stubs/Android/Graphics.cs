@@ -1,8 +1,10 @@
-// Stand-in for Android.Graphics and Android.Graphics.Drawables: colours, typefaces and drawables.
+// Stand-in for Android.Graphics and Android.Graphics.Drawables: colours, typefaces, bitmaps and drawables.
 using Android.Content.Res;
 
 namespace Android.Graphics
 {
+    public class Bitmap : Java.Lang.Object { }
+
     public readonly struct Color
     {
         readonly int argb;

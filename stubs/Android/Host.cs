@@ -1,10 +1,15 @@
-// Stand-in for the Android device itself: starts the app's MainLauncher activity, runs its main loop and logs each page shown.
+// Stand-in for the Android device itself: starts the app's MainLauncher activity, runs its main loop, logs each page and popup
+// shown, and takes the user's touches and keys from standard input.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Reflection;
 using System.Threading;
 using Android.App;
 using Android.OS;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
@@ -17,14 +22,15 @@ namespace Android.StandIn
 
         public static Activity Activity { get; private set; }
 
-        // No network (airplane mode): the connectivity service reports no active network. Cleared by Start.
+        // No network (airplane mode): the connectivity service reports no active network and no HTTP request gets through.
         public static bool Offline { get; set; }
 
-        public static Activity Start(Assembly app)
+        public static Activity Start(Assembly app, bool offline = false)
         {
             Looper.Clear();
             mainPage = shown = null;
-            Offline = false;
+            Offline = offline;
+            HttpClient.DefaultProxy = new Network();
             Xamarin.Forms.Forms.AlertAnswer = false;
             Firebase.Analytics.FirebaseAnalytics.Events.Clear();
             var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
@@ -67,8 +73,8 @@ namespace Android.StandIn
                 mainPage = main;
                 main?.SendAppearing();
             }
-            if (main != null) foreach (var page in main.Navigation.ModalStack.Prepend(main)) Render(page);
-            var top = Visible(main?.Navigation.ModalStack.LastOrDefault() ?? main);
+            if (main != null) foreach (var page in main.Navigation.ModalStack.Prepend(main).Concat(PopupNavigation.Instance.PopupStack)) Render(page);
+            var top = (Page)PopupNavigation.Instance.PopupStack.LastOrDefault() ?? Visible(main?.Navigation.ModalStack.LastOrDefault() ?? main);
             if (top != shown)
             {
                 shown?.SendDisappearing();
@@ -106,26 +112,109 @@ namespace Android.StandIn
             };
         }
 
-        static T Find<T>(Element element, Func<T, bool> match) where T : Element =>
-            element is T found && match(found) ? found : ((IElementController)element).LogicalChildren.Select(c => Find(c, match)).FirstOrDefault(f => f != null);
+        // The elements on screen: an invisible element hides its children.
+        static IEnumerable<Element> All(Element element) => element is VisualElement v && !v.IsVisible ? Enumerable.Empty<Element>()
+            : ((IElementController)element).LogicalChildren.SelectMany(All).Prepend(element);
 
-        // The device: starts the app named on the command line; a line "resume" on standard input brings it back to the foreground,
-        // "offline" and "online" switch the network, "tap TEXT" taps the button showing TEXT, "type PLACEHOLDER=TEXT" types into an entry, "menu" opens the side menu.
+        static T Find<T>(Element element, Func<T, bool> match) where T : Element => All(element).OfType<T>().FirstOrDefault(match);
+
+        // A tap on the button showing the text, else on the list row whose cell shows it.
+        static void Tap(string text)
+        {
+            if (Find<Button>(shown, b => b.Text == text) is Button button)
+            {
+                button.SendClicked();
+                return;
+            }
+            foreach (var list in All(shown).OfType<ListView>())
+            {
+                var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+                for (var i = 0; i < cells.Count; i++)
+                    if (cells[i] is TextCell cell && cell.Text == text)
+                    {
+                        list.NotifyRowTapped(i, cell);
+                        return;
+                    }
+            }
+            Console.WriteLine("Nothing to tap shows " + text);
+        }
+
+        // The hardware back key: an open side menu closes; else the top popup, modal page or page of the navigation goes back.
+        static void Back()
+        {
+            var main = Xamarin.Forms.Application.Current.MainPage;
+            var popups = PopupNavigation.Instance.PopupStack;
+            var modal = main.Navigation.ModalStack;
+            if (main is MasterDetailPage md && md.IsPresented)
+                md.IsPresented = false;
+            else if (popups.Count > 0)
+            {
+                if (!popups[popups.Count - 1].SendBackButtonPressed()) PopupNavigation.Instance.PopAsync();
+            }
+            else if (modal.Count > 0)
+            {
+                if (!modal[modal.Count - 1].SendBackButtonPressed()) main.Navigation.PopModalAsync(false);
+            }
+            else if (!main.SendBackButtonPressed())
+                Console.WriteLine("Back: nothing to go back to");
+        }
+
+        static void Swipe(SwipeDirection direction)
+        {
+            foreach (var view in All(shown).OfType<View>())
+                foreach (var swipe in view.GestureRecognizers.OfType<SwipeGestureRecognizer>().Where(g => g.Direction.HasFlag(direction)))
+                    swipe.SendSwiped(view, direction);
+        }
+
+        // A touch on the link whose address or text contains the text, in a native web view on screen.
+        static void Link(string text)
+        {
+            foreach (var web in All(shown).OfType<VisualElement>().SelectMany(v => NativeViews(Platform.GetRenderer(v)?.ViewGroup)).OfType<Webkit.WebView>())
+                foreach (var (url, label) in web.Links)
+                    if (url.Contains(text) || label.Contains(text))
+                    {
+                        web.Follow(url);
+                        return;
+                    }
+            Console.WriteLine("No link on screen shows " + text);
+        }
+
+        static IEnumerable<Views.View> NativeViews(Views.View view) =>
+            view == null ? Enumerable.Empty<Views.View>() : (view as Views.ViewGroup)?.Children.SelectMany(NativeViews).Prepend(view) ?? new[] { view };
+
+        // The device's network: while offline, every HTTP request goes to a proxy that nothing answers.
+        sealed class Network : IWebProxy
+        {
+            public ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri destination) => new Uri("http://localhost:0");
+            public bool IsBypassed(Uri host) => !Offline;
+        }
+
+        // The device: starts the app named on the command line (offline with --offline); lines on standard input act as the device:
+        // "resume" brings the app back to the foreground, "offline" and "online" switch the network, "tap TEXT" taps the button or
+        // list row showing TEXT, "type PLACEHOLDER=TEXT" types into an entry or editor, "menu" opens the side menu, "back" is the back
+        // key, "swipe left|right" swipes the page, "link TEXT" touches a link in a web view, "answer yes|no" sets how alerts are answered.
         public static void Main(string[] args)
         {
-            Start(Assembly.Load(args[0]));
+            Start(Assembly.Load(args[0]), args.Contains("--offline"));
             var commands = new System.Collections.Concurrent.ConcurrentQueue<string>();
             new Thread(() => { string line; while ((line = Console.ReadLine()) != null) commands.Enqueue(line.Trim()); }) { IsBackground = true }.Start();
             while (true)
             {
                 RunUntil(() => !commands.IsEmpty, 1);
                 if (!commands.TryDequeue(out var command)) continue;
+                var (verb, rest) = command.IndexOf(' ') is var i && i > 0 ? (command.Substring(0, i), command.Substring(i + 1)) : (command, "");
                 if (command == "resume") Resume();
                 if (command == "offline" || command == "online") Offline = command == "offline";
                 if (command == "menu" && Xamarin.Forms.Application.Current.MainPage is MasterDetailPage md) md.IsPresented = true;
-                if (command.StartsWith("tap ") && shown != null) Find<Button>(shown, b => b.Text == command.Substring(4))?.SendClicked();
-                var typed = command.StartsWith("type ") && shown != null ? command.Substring(5).Split('=', 2) : null;
-                if (typed?.Length == 2 && Find<Entry>(shown, e => e.Placeholder == typed[0]) is Entry entry) entry.Text = typed[1];
+                if (command == "back") Back();
+                if (verb == "answer") Xamarin.Forms.Forms.AlertAnswer = rest == "yes";
+                if (shown == null) continue;
+                if (verb == "tap") Tap(rest);
+                if (verb == "link") Link(rest);
+                if (command == "swipe left" || command == "swipe right") Swipe(command == "swipe left" ? SwipeDirection.Left : SwipeDirection.Right);
+                var typed = verb == "type" ? rest.Split('=', 2) : null;
+                if (typed?.Length == 2 && Find<InputView>(shown, e => ((e as Entry)?.Placeholder ?? (e as Editor)?.Placeholder ?? "") == typed[0]) is InputView input) input.Text = typed[1];
             }
         }
     }

@@ -24,6 +24,13 @@ namespace Java.Lang
         protected Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
         public void Dispose() { }
     }
+
+    public sealed class String : Object
+    {
+        readonly string value;
+        public String(string value) => this.value = value;
+        public override string ToString() => value;
+    }
 }
 
 namespace Java.IO

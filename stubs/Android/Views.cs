@@ -59,6 +59,7 @@ namespace Android.Views
         public ViewGroup(Context context) : base(context) { }
 
         public View GetChildAt(int index) => children[index];
+        internal IEnumerable<View> Children => children;
         internal void AddView(View child) => children.Add(child);
         internal void RemoveAllViews() => children.Clear();
         public void SetClipToPadding(bool clipToPadding) { }

@@ -135,7 +135,8 @@ public static class CmsServer
 	{
 		var values = n.Row.ToDictionary(c => c.Key, c => c.Value.ValueKind switch
 		{
-			JsonValueKind.String => Quote(c.Value.GetString()),
+			// {FilesUrl} in the content (a link to a page of data/files) becomes this server's address of the files.
+			JsonValueKind.String => Quote(c.Value.GetString().Replace("{FilesUrl}", $"{request.Scheme}://{request.Host}{FilesPath}")),
 			JsonValueKind.Number => c.Value.GetRawText(),
 			JsonValueKind.True => "1",
 			JsonValueKind.False => "0",

@@ -76,6 +76,8 @@ namespace Prism.Unity
             container.RegisterInstance(Container);
             container.RegisterSingleton<IEventAggregator, EventAggregator>();
             container.RegisterSingleton<IPageDialogService, PageDialogService>();
+            ModalPopped += (s, e) => PageNavigationService.SystemGoBack(e.Modal);
+            Rg.Plugins.Popup.Services.PopupNavigation.Instance.Popped += (s, e) => PageNavigationService.SystemGoBack(e.Page);
             initializer?.RegisterTypes(container);
             RegisterTypes(container);
             OnInitialized();

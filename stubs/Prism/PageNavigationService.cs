@@ -68,8 +68,12 @@ namespace Prism.Navigation
             Call<INavigatedAware>(Top(true), a => a.OnNavigatedTo(p));
         });
 
+        // Navigations of this service in progress: pages popped meanwhile are its own, others the device's (back key).
+        static int _running;
+
         internal static async Task<INavigationResult> Run(Func<Task> navigation)
         {
+            _running++;
             try
             {
                 await navigation();
@@ -79,6 +83,19 @@ namespace Prism.Navigation
             {
                 return new Result { Exception = e };
             }
+            finally
+            {
+                _running--;
+            }
+        }
+
+        // The device's back key popped a page, popup or modal page: its view model and the one shown again are told, as Prism does.
+        internal static void SystemGoBack(Page popped)
+        {
+            if (_running > 0) return;
+            var p = new NavigationParameters();
+            Call<INavigatedAware>(Leaf(popped), a => a.OnNavigatedFrom(p));
+            Call<INavigatedAware>(Top(true), a => a.OnNavigatedTo(p));
         }
 
         // Creates the first segment's page, builds the remaining segments into it, then shows it from "from".
@@ -145,6 +162,7 @@ namespace Prism.Navigation
         Page Create(Type type, string name)
         {
             var page = (Page)Activator.CreateInstance(type);
+            if (page is NavigationPage navigationPage) navigationPage.Popped += (s, e) => SystemGoBack(e.Page);
             Names.Add(page, name);
             Wire(page);
             return page;

@@ -1,4 +1,5 @@
 // Stand-in for Rg.Plugins.Popup and Prism.Plugin.Popups (not served here): popup pages kept on their own stack above the app's pages.
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Prism.Navigation;
@@ -25,11 +26,22 @@ namespace Rg.Plugins.Popup.Services
             return Task.CompletedTask;
         }
 
+        public event EventHandler<PopupNavigationEventArgs> Popped;
+
         public Task RemovePageAsync(PopupPage page)
         {
             _stack.Remove(page);
+            Popped?.Invoke(this, new PopupNavigationEventArgs(page));
             return Task.CompletedTask;
         }
+
+        public Task PopAsync(bool animate = true) => RemovePageAsync(_stack[_stack.Count - 1]);
+    }
+
+    public class PopupNavigationEventArgs : EventArgs
+    {
+        public PopupNavigationEventArgs(PopupPage page) => Page = page;
+        public PopupPage Page { get; }
     }
 }
 

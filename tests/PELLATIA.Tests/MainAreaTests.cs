@@ -42,7 +42,7 @@ namespace PELLATIA.Tests
         }
 
         [Fact]
-        public void An_issue_from_the_menu_shows_its_article_and_each_special_link_opens_what_handles_it()
+        public void An_issue_from_the_menu_shows_its_article_and_each_special_link_opens_what_handles_it_and_the_reference_is_copied()
         {
             using var app = new TestApp();
             Reader(app);
@@ -72,6 +72,8 @@ namespace PELLATIA.Tests
                         case ViewReferencePopupPageViewModel reference:
                             Assert.True(app.RunUntil(() => reference.PlainReferenceText != null));
                             Assert.StartsWith(url[^1] + ". ", reference.PlainReferenceText);
+                            StartTests.Button(opened, "COPY").SendClicked();
+                            Assert.True(app.RunUntil(() => output.ToString().Contains("Clipboard: " + reference.PlainReferenceText)));
                             break;
                         case ImageGalleryPageViewModel gallery:
                             Assert.True(app.RunUntil(() => gallery.Images != null));
@@ -82,6 +84,7 @@ namespace PELLATIA.Tests
                             break;
                         case ExternalWebContentPageViewModel external:
                             Assert.Equal(url, external.SourceUrl);
+                            Assert.True(app.RunUntil(() => external.ShowContent && !external.ShowProgress), url);
                             break;
                         case null:
                             Assert.True(url.StartsWith("mailto:") || url.EndsWith(".pdf"), url);

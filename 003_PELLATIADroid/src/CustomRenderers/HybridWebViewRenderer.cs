@@ -109,5 +109,11 @@ namespace PELLATIA.Droid.CustomRenderers
     internal class HybridWebViewCallback : Java.Lang.Object, IValueCallback
     {
         public HybridWebViewRenderer hybridRenderer;
+
+        // The script's result comes as a JSON value: the page's HTML as a string literal.
+        public void OnReceiveValue(Java.Lang.Object value)
+        {
+            hybridRenderer.RaiseSourceReceivedEvent(Newtonsoft.Json.JsonConvert.DeserializeObject<string>(value.ToString()));
+        }
     }
 }
