@@ -7,6 +7,7 @@ using PELLATIA.Droid.CustomRenderers;
 [assembly: ExportRenderer(typeof(EditorNoUnderline), typeof(EditorNoUnderlineRenderer))]
 [assembly: ExportRenderer(typeof(HybridWebView), typeof(HybridWebViewRenderer))]
 [assembly: ExportRenderer(typeof(MXWebView), typeof(MXWebViewRenderer))]
+[assembly: ExportRenderer(typeof(MXCustomPdfWebView), typeof(MXCustomPdfWebViewRenderer))]
 [assembly: ExportRenderer(typeof(BRINOFEN.Base.CustomRenderers.CollectionView), typeof(PELLATIA.Droid.CustomRenderers.CollectionViewComponent.CollectionViewRenderer))]
 [assembly: ExportRenderer(typeof(RoundCornersProgressBar), typeof(RoundCornersProgressBarRenderer))]
 [assembly: ExportRenderer(typeof(RoundedCornerButton), typeof(RoundedCornerButtonRenderer))]

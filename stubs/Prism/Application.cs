@@ -77,7 +77,7 @@ namespace Prism.Unity
             container.RegisterSingleton<IEventAggregator, EventAggregator>();
             container.RegisterSingleton<IPageDialogService, PageDialogService>();
             ModalPopped += (s, e) => PageNavigationService.SystemGoBack(e.Modal);
-            Rg.Plugins.Popup.Services.PopupNavigation.Instance.Popped += (s, e) => PageNavigationService.SystemGoBack(e.Page);
+            Rg.Plugins.Popup.Services.PopupNavigation.Instance.Popped += (s, e) => { if (Current == this) PageNavigationService.SystemGoBack(e.Page); };
             initializer?.RegisterTypes(container);
             RegisterTypes(container);
             OnInitialized();

@@ -5,7 +5,15 @@ using System.Reflection;
 
 namespace Prism.Events
 {
-    public class SubscriptionToken { }
+    // Disposing the token ends its subscription.
+    public class SubscriptionToken : IDisposable
+    {
+        readonly Action _unsubscribe;
+
+        internal SubscriptionToken(Action unsubscribe) => _unsubscribe = unsubscribe;
+
+        public void Dispose() => _unsubscribe();
+    }
 
     public abstract class EventBase
     {
@@ -13,9 +21,16 @@ namespace Prism.Events
 
         protected SubscriptionToken Add(Delegate action)
         {
+            var subscription = (action.Target == null ? null : new WeakReference(action.Target), action.Method, action.GetType());
             lock (_subscriptions)
-                _subscriptions.Add((action.Target == null ? null : new WeakReference(action.Target), action.Method, action.GetType()));
-            return new SubscriptionToken();
+                _subscriptions.Add(subscription);
+            return new SubscriptionToken(() => { lock (_subscriptions) _subscriptions.Remove(subscription); });
+        }
+
+        protected void Remove(Delegate action)
+        {
+            lock (_subscriptions)
+                _subscriptions.RemoveAll(s => s.Method == action.Method && s.Target?.Target == action.Target);
         }
 
         // Drops subscribers that were collected and returns delegates for the living ones.
@@ -43,6 +58,7 @@ namespace Prism.Events
     public class PubSubEvent<TPayload> : EventBase
     {
         public SubscriptionToken Subscribe(Action<TPayload> action) => Add(action);
+        public void Unsubscribe(Action<TPayload> subscriber) => Remove(subscriber);
         public void Publish(TPayload payload) { foreach (Action<TPayload> a in Subscribers()) a(payload); }
     }
 

@@ -51,6 +51,11 @@ namespace Prism.Navigation
 
     public interface INavigationAware : INavigatedAware { }
 
+    public interface IDestructible
+    {
+        void Destroy();
+    }
+
     public interface IInitialize
     {
         void Initialize(INavigationParameters parameters);

@@ -66,6 +66,7 @@ namespace Prism.Navigation
             Beneath.Add(Leaf(popped), Top(false));
             Call<INavigatedAware>(Leaf(popped), a => a.OnNavigatedFrom(p));
             Call<INavigatedAware>(Top(true), a => a.OnNavigatedTo(p));
+            Destroy(popped);
         });
 
         // Navigations of this service in progress: pages popped meanwhile are its own, others the device's (back key).
@@ -96,6 +97,16 @@ namespace Prism.Navigation
             var p = new NavigationParameters();
             Call<INavigatedAware>(Leaf(popped), a => a.OnNavigatedFrom(p));
             Call<INavigatedAware>(Top(true), a => a.OnNavigatedTo(p));
+            Destroy(popped);
+        }
+
+        // Pages that a navigation removes are destroyed, as Prism does: their children first, then the page and its view model.
+        static void Destroy(Page page)
+        {
+            if (page is MasterDetailPage md) { Destroy(md.Master); Destroy(md.Detail); }
+            if (page is NavigationPage np) foreach (var child in np.Navigation.NavigationStack.Reverse()) Destroy(child);
+            (page as IDestructible)?.Destroy();
+            Call<IDestructible>(page, a => a.Destroy());
         }
 
         // Creates the first segment's page, builds the remaining segments into it, then shows it from "from".
@@ -108,6 +119,7 @@ namespace Prism.Navigation
                 && segments.Count > 0 && detail.RootPage?.GetType() == PageType(segments.Peek()))
             {
                 var old = Leaf(detail);
+                var removed = detail.Navigation.NavigationStack.Skip(1).Reverse().ToList();
                 var rootParameters = Parameters(segments.Dequeue(), parameters);
                 await detail.PopToRootAsync(false);
                 Call<IInitialize>(detail.RootPage, a => a.Initialize(rootParameters));
@@ -115,6 +127,7 @@ namespace Prism.Navigation
                 md.IsPresented = false;
                 Call<INavigatedAware>(old, a => a.OnNavigatedFrom(rootParameters));
                 Call<INavigatedAware>(detail.RootPage, a => a.OnNavigatedTo(rootParameters));
+                removed.ForEach(Destroy);
                 return;
             }
 
@@ -122,15 +135,18 @@ namespace Prism.Navigation
             Call<IInitialize>(page, a => a.Initialize(p));
             if (segments.Count > 0) await Go(page, segments, parameters, false);
             var previous = from == null ? Top(true) : Leaf(from);
+            var replaced = new List<Page>();
             if (page is PopupPage popup)
                 await PopupNavigation.Instance.PushAsync(popup);
             else if (from == null)
             {
+                replaced.AddRange(PopupNavigation.Instance.PopupStack.Reverse().Append(Application.Current.MainPage));
                 foreach (var shown in PopupNavigation.Instance.PopupStack.ToList()) await PopupNavigation.Instance.RemovePageAsync(shown);
                 Application.Current.MainPage = page;
             }
-            else if (from is MasterDetailPage masterDetail)
+            else if (from is MasterDetailPage masterDetail && !Modal(p))
             {
+                replaced.Add(masterDetail.Detail);
                 masterDetail.Detail = page;
                 masterDetail.IsPresented = false;
             }
@@ -142,7 +158,12 @@ namespace Prism.Navigation
                 await from.Navigation.PushModalAsync(page, false);
             if (isFirst) Call<INavigatedAware>(previous, a => a.OnNavigatedFrom(p));
             Call<INavigatedAware>(page, a => a.OnNavigatedTo(p));
+            replaced.ForEach(Destroy);
         }
+
+        // "?useModalNavigation=true" on a segment pushes its page modally.
+        static bool Modal(INavigationParameters parameters) =>
+            parameters.ContainsKey("useModalNavigation") && Equals(parameters["useModalNavigation"]?.ToString(), "true");
 
         static INavigationParameters Parameters(string segment, INavigationParameters parameters)
         {

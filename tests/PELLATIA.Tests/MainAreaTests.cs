@@ -103,16 +103,29 @@ namespace PELLATIA.Tests
         }
 
         [Fact]
-        public void A_paid_article_without_a_signed_in_user_opens_LoginPage()
+        public void A_paid_article_without_a_signed_in_user_opens_LoginPage_over_the_carousel_and_Close_or_signing_in_returns_to_it()
         {
             using var app = new TestApp();
             StartTests.MainArea(app);
             OpenFromMenu(app, 1);
             Assert.True(app.RunUntil(() => app.Shown?.BindingContext is BaseLoginPageViewModel));
+            StartTests.Button(app.Shown, "Close").SendClicked();
+            Assert.True(app.RunUntil(() => app.Shown is MasterCarousel));
+            app.RunUntil(() => false, 1);
+            Assert.Equal(0, Assert.IsType<MasterCarouselViewModel>(app.Shown.BindingContext).Position);
+            Assert.IsType<MasterCarousel>(app.Shown);
+
+            OpenFromMenu(app, 1);
+            Assert.True(app.RunUntil(() => app.Shown?.BindingContext is BaseLoginPageViewModel));
+            var entries = StartTests.All(app.Shown).OfType<Entry>().ToList();
+            entries[0].Text = "reader@siteworksweekly.example";
+            entries[1].Text = "read-2026";
+            StartTests.Button(app.Shown, "Login").SendClicked();
+            Article(app, Article2);
         }
 
         [Fact]
-        public void Go_to_article_in_a_reference_popup_opens_a_new_main_area_at_that_article()
+        public void Go_to_article_in_a_reference_popup_opens_a_new_main_area_at_that_article_where_a_link_opens_one_popup()
         {
             using var app = new TestApp();
             Reader(app);
@@ -126,8 +139,11 @@ namespace PELLATIA.Tests
             StartTests.Button(PopupNavigation.Instance.PopupStack[0], "Go to article").SendClicked();
 
             Assert.True(app.RunUntil(() => app.App.MainPage != main && PopupNavigation.Instance.PopupStack.Count == 0));
-            Article(app, Article2);
+            var web = Article(app, Article2);
             Assert.Equal("Issue 2 - January 13, 2025", app.Shown.Title);
+            web.SendLinkClicked("localReference_ref1");
+            app.RunUntil(() => false, 1);
+            Assert.Single(PopupNavigation.Instance.PopupStack);
         }
 
         [Fact]

@@ -4,7 +4,7 @@ using Xamarin.Forms;
 namespace BRINOFEN.Base.CustomRenderers
 {
 	/// <summary>
-	/// Shows the local PDF at Uri; LinkClickedEvent is for a platform renderer to raise (003 has none).
+	/// Shows the local PDF at Uri; its platform renderer raises LinkClickedEvent for a link touched in it.
 	/// </summary>
 	public class MXCustomPdfWebView : View
 	{
@@ -18,5 +18,10 @@ namespace BRINOFEN.Base.CustomRenderers
 		}
 
 		public event Action<WebLinkClickedEventArgs> LinkClickedEvent;
+
+		public void SendLinkClicked(string url)
+		{
+			LinkClickedEvent?.Invoke(new WebLinkClickedEventArgs { Link = url });
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using BRINOFEN.Base.Events;
 using BRINOFEN.Base.Infrastructure;
@@ -14,13 +15,15 @@ namespace BRINOFEN.Base.ViewModels.Content
 	/// <summary>
 	/// Carousel of the child nodes of a folder (nodeId, or the parent of goToarticleId), and the pages its articles open.
 	/// </summary>
-	public class MasterCarouselViewModel : BaseViewModel
+	public class MasterCarouselViewModel : BaseViewModel, IDestructible
 	{
 		private readonly Repository _contentRepository;
 		private readonly IEventAggregator _eventAggregator;
 		private string _nodeId;
 		private ObservableCollection<NodeBase> _items = new ObservableCollection<NodeBase>();
 		private int _position;
+		private readonly List<SubscriptionToken> _subscriptions;
+		private bool _accessChecked;
 
 		public MasterCarouselViewModel(INavigationService navigationService, Repository contentRepository, IEventAggregator eventAggregator)
 			: base(navigationService)
@@ -28,14 +31,25 @@ namespace BRINOFEN.Base.ViewModels.Content
 			_contentRepository = contentRepository;
 			_eventAggregator = eventAggregator;
 
-			_eventAggregator.GetEvent<OpenVideoPlayerPageEvent>().Subscribe(link => Open("VideoPlayerPage", "videoLink", link));
-			_eventAggregator.GetEvent<LoadExternalWebContentEvent>().Subscribe(url => Open("ExternalWebContentPage", "url", url));
-			_eventAggregator.GetEvent<OpenExternalContentInNativeBrowserEvent>().Subscribe(HandleOpenInNativeBrowser);
-			_eventAggregator.GetEvent<LoadReferenceEvent>().Subscribe(HandleLoadReference);
-			_eventAggregator.GetEvent<OpenImageGalleryEvent>().Subscribe(HandleOpenImageGallery);
-			_eventAggregator.GetEvent<SetCarouselPositionByIndexEvent>().Subscribe(HandleSetPosition);
-			_eventAggregator.GetEvent<ReloadCarouselContentEvent>().Subscribe(_ => LoadItems(Items.Count > Position ? Items[Position].Id : null));
-			_eventAggregator.GetEvent<ShouldGestureBeEnabledInsideCarousel>().Subscribe(PublishGesture);
+			_subscriptions = new List<SubscriptionToken>
+			{
+				_eventAggregator.GetEvent<OpenVideoPlayerPageEvent>().Subscribe(link => Open("VideoPlayerPage", "videoLink", link)),
+				_eventAggregator.GetEvent<LoadExternalWebContentEvent>().Subscribe(url => Open("ExternalWebContentPage", "url", url)),
+				_eventAggregator.GetEvent<OpenExternalContentInNativeBrowserEvent>().Subscribe(HandleOpenInNativeBrowser),
+				_eventAggregator.GetEvent<LoadReferenceEvent>().Subscribe(HandleLoadReference),
+				_eventAggregator.GetEvent<OpenImageGalleryEvent>().Subscribe(HandleOpenImageGallery),
+				_eventAggregator.GetEvent<SetCarouselPositionByIndexEvent>().Subscribe(HandleSetPosition),
+				_eventAggregator.GetEvent<ReloadCarouselContentEvent>().Subscribe(_ => LoadItems(Items.Count > Position ? Items[Position].Id : null)),
+				_eventAggregator.GetEvent<ShouldGestureBeEnabledInsideCarousel>().Subscribe(PublishGesture)
+			};
+		}
+
+		/// <summary>
+		/// Its page was removed by a navigation: the carousel stops reacting to events.
+		/// </summary>
+		public void Destroy()
+		{
+			_subscriptions.ForEach(s => s.Dispose());
 		}
 
 		public ObservableCollection<NodeBase> Items
@@ -82,10 +96,12 @@ namespace BRINOFEN.Base.ViewModels.Content
 			}
 			Title = parameters.ContainsKey("nodeTitle") ? (string)parameters["nodeTitle"] : _contentRepository.GetFolderName(_nodeId)?.Name;
 			LoadItems(positionNodeId);
+			_accessChecked = false;
 		}
 
 		/// <summary>
-		/// Shown (again): the pages that guard themselves with these flags are closed.
+		/// Shown (again): the pages that guard themselves with these flags are closed. Access is checked when the
+		/// carousel is first shown after Initialize (not on coming back, e.g. from a closed LoginPage).
 		/// </summary>
 		public override void OnNavigatedTo(INavigationParameters parameters)
 		{
@@ -93,7 +109,11 @@ namespace BRINOFEN.Base.ViewModels.Content
 			Application.Current.Properties["IsReferencePoppOpen"] = false;
 			Application.Current.Properties["IsImageGalerryOpen"] = false;
 			PublishGesture();
-			CheckAccess();
+			if (!_accessChecked)
+			{
+				_accessChecked = true;
+				CheckAccess();
+			}
 		}
 
 		private void LoadItems(string positionNodeId)

@@ -17,7 +17,7 @@ namespace BRINOFEN.Base.ViewModels.MasterDetailRoot
     /// Root view model for the master-detail shell: seeds app-wide properties and turns aggregator
     /// events into navigation, menu presentation and gesture state.
     /// </summary>
-    public class MXMasterDetailPageViewModel : BaseViewModel
+    public class MXMasterDetailPageViewModel : BaseViewModel, IDestructible
     {
         #region fields
 
@@ -65,8 +65,8 @@ namespace BRINOFEN.Base.ViewModels.MasterDetailRoot
             // Each construction of this view model resets the count to zero.
             Application.Current.Properties["DownloadAttemptsCount"] = 0;
 
-            // Subscriptions are made once per instance and never removed here, so a second
-            // instance would also react to every event.
+            // Subscriptions are made once per instance and removed only when its page is
+            // destroyed, so a second living instance would also react to every event.
             SubscribeEvents();
         }
 
@@ -77,6 +77,15 @@ namespace BRINOFEN.Base.ViewModels.MasterDetailRoot
             _eventAggregator.GetEvent<ToggleIsGestureEnabledEvent>().Subscribe(HandleToggleIsGestureEnabled);
             _eventAggregator.GetEvent<ToggleMasterIsPresentedEvent>().Subscribe(HandleToggleMasterIsPresentedEvent);
             _eventAggregator.GetEvent<AuthenticationRequiredEvent>().Subscribe(HandleAuthenticationRequiredEvent);
+        }
+
+        public void Destroy()
+        {
+            _eventAggregator.GetEvent<ContentMenuNavigationEvent>().Unsubscribe(HandleContentNavigation);
+            _eventAggregator.GetEvent<ContentMenuNavigationAndPositionEvent>().Unsubscribe(HandleContentNavigation);
+            _eventAggregator.GetEvent<ToggleIsGestureEnabledEvent>().Unsubscribe(HandleToggleIsGestureEnabled);
+            _eventAggregator.GetEvent<ToggleMasterIsPresentedEvent>().Unsubscribe(HandleToggleMasterIsPresentedEvent);
+            _eventAggregator.GetEvent<AuthenticationRequiredEvent>().Unsubscribe(HandleAuthenticationRequiredEvent);
         }
 
         private async void HandleContentNavigation(ContentNavigationMessage message)
@@ -165,7 +174,7 @@ namespace BRINOFEN.Base.ViewModels.MasterDetailRoot
                 if (!isFreeContent)
                 {
                     await _navigationService
-                            .NavigateAsync("LoginPage");
+                            .NavigateAsync("LoginPage?useModalNavigation=true");
                 }
             }
         }
