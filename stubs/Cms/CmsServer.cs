@@ -70,6 +70,8 @@ public static class CmsServer
 		var byId = content.Nodes.ToDictionary(n => n["Id"]);
 		var root = content.Nodes.Single(n => n.Parent == null);
 		string IssueOf(Node n) => n.Parent == null || n.Parent == root["Id"] ? n["Id"] : IssueOf(byId[n.Parent]);
+		// An issue's date: the newest UpdatedDate of the folder and everything in it, so an edited article counts.
+		string DateOf(Node issue) => content.Nodes.Where(n => IssueOf(n) == issue["Id"] && n.Row.ContainsKey("UpdatedDate")).Max(n => n["UpdatedDate"]);
 
 		// full: folders sent with everything under them; shallow: just the folder (not downloaded).
 		var full = new HashSet<string>();
@@ -84,7 +86,7 @@ public static class CmsServer
 		{
 			var known = stamps.TryGetValue(issue["Id"], out var stamp);
 			// A downloaded folder comes again when it changed; a new one on the first download or, for a structure request, when newer than all downloaded.
-			if (known ? string.CompareOrdinal(issue["UpdatedDate"], stamp) > 0 : stamps.Count == 0 || structureOnly && string.CompareOrdinal(issue["UpdatedDate"], newest) > 0)
+			if (known ? string.CompareOrdinal(DateOf(issue), stamp) > 0 : stamps.Count == 0 || structureOnly && string.CompareOrdinal(DateOf(issue), newest) > 0)
 			{
 				(known || !structureOnly || issue == latest ? full : shallow).Add(issue["Id"]);
 			}
@@ -98,11 +100,15 @@ public static class CmsServer
 			if (n.Table == "Folder")
 			{
 				values["IsDownloaded"] = full.Contains(IssueOf(n)) ? "1" : "0";
+				if (n.Parent == root["Id"])
+				{
+					values["UpdatedDate"] = Quote(DateOf(n));
+				}
 			}
 			statements.Add(Insert(n.Table, values));
 			statements.Add(Insert("Structure", new()
 			{
-				["Id"] = Quote(content.Nodes.IndexOf(n).ToString("D6")),
+				["Id"] = Quote(n["Id"]),
 				["NodeId"] = Quote(n["Id"]),
 				["ParentId"] = n.Parent == null ? "NULL" : Quote(n.Parent),
 				["TableName"] = Quote(n.Table)

@@ -40,8 +40,9 @@ namespace PELLATIA.Tests
             var path = Path.Combine(app.DataDir, "content.json");
             var content = JsonNode.Parse(File.ReadAllText(path));
             var nodes = content["Nodes"].AsArray().Select(n => n["Row"]).ToList();
-            nodes.Single(r => (string)r["Id"] == "5b0c1d2e-0002-4a7b-9c10-000000000002")["UpdatedDate"] = "2025-01-20 08:00:00.000";
-            nodes.Single(r => (string)r["Id"] == "7d2e3f40-0201-4c8d-8e21-000000000201")["Name"] = "Ring road bridge reopens";
+            var article = nodes.Single(r => (string)r["Id"] == "7d2e3f40-0201-4c8d-8e21-000000000201");
+            article["UpdatedDate"] = "2025-01-20 08:00:00.000";
+            article["Name"] = "Ring road bridge reopens";
             File.WriteAllText(path, content.ToJsonString());
 
             Menu<SettingsPageViewModel>(app, "Settings");
