@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Android.StandIn;
 using BRINOFEN.Base.ViewModels.Content;
+using BRINOFEN.Base.Views;
 using BRINOFEN.Base.Views.MasterDetailRoot;
 using SQLite;
 using Xamarin.Forms;
@@ -41,6 +43,16 @@ namespace PELLATIA.Tests
             var tables = db.QueryScalars<string>("SELECT name FROM sqlite_master WHERE type = 'table'");
             Assert.Empty(new[] { "Settings", "Folder", "Structure", "ArticleHtml", "ArticlePdf", "WidgetLayout", "Widget", "Image",
                 "ContentReferences", "UserContent", "MCQTest", "Form", "FormQuestion", "User", "ErrorLog" }.Except(tables));
+        }
+
+        [Fact]
+        public void A_first_start_offline_shows_NoConnectionPage_and_the_next_start_online_downloads()
+        {
+            using var app = new TestApp(offline: true);
+            Assert.True(app.RunUntil(() => app.Shown is NoConnectionPage));
+
+            Host.Start(typeof(PELLATIA.Droid.MainActivity).Assembly);
+            Assert.Equal(2, MainArea(app).Items.Count);
         }
     }
 }

@@ -13,14 +13,14 @@ using Xamarin.Forms;
 namespace PELLATIA.Tests
 {
     // Starts the CMS stand-in on a free loopback port with its own copy of the data, then the app as the device does,
-    // with an empty files folder.
+    // with an empty files folder (and without a network when offline).
     public sealed class TestApp : IDisposable
     {
         readonly WebApplication cms;
 
         readonly string root = Directory.CreateTempSubdirectory("pellatia").FullName;
 
-        public TestApp()
+        public TestApp(bool offline = false)
         {
             DataDir = Path.Combine(root, "cms");
             FilesDir = Path.Combine(root, "files");
@@ -38,7 +38,7 @@ namespace PELLATIA.Tests
             Environment.SetEnvironmentVariable("ANDROID_FILES_DIR", FilesDir);
             cms = CmsServer.Create(new[] { "--port", port.ToString(), "--data", DataDir });
             cms.StartAsync().Wait();
-            Host.Start(typeof(PELLATIA.Droid.MainActivity).Assembly);
+            Host.Start(typeof(PELLATIA.Droid.MainActivity).Assembly, offline);
         }
 
         public string DataDir { get; }

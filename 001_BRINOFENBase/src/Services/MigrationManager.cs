@@ -36,14 +36,11 @@ namespace BRINOFEN.Base.Services
 			_contentRepository = contentRepository;
 		}
 
-		public bool ExecuteMigrationScripts()
+		/// <summary>
+		/// Creates the tables that are missing; App calls it before anything reads them, with or without a network.
+		/// </summary>
+		public static void CreateTables()
 		{
-			// Settings keeps the version, so it has to exist before the version is read.
-			_contentRepository.ExecuteSQLCommand(Scripts[0]);
-			if (_contentRepository.GetCurrentDBVersion() >= DataBaseVersion)
-			{
-				return false;
-			}
 			using (var connection = DependencyService.Get<ISQLiteService>().GetConnection())
 			{
 				connection.RunInTransaction(() =>
@@ -52,8 +49,23 @@ namespace BRINOFEN.Base.Services
 					{
 						connection.Execute(script);
 					}
-					connection.Execute("INSERT INTO Settings ([Key], [Value]) VALUES (?, ?)", "DataBaseVersion", DataBaseVersion.ToString());
 				});
+			}
+		}
+
+		/// <summary>
+		/// True (a first start: the initial download follows) until the version has been written once.
+		/// </summary>
+		public bool ExecuteMigrationScripts()
+		{
+			CreateTables();
+			if (_contentRepository.GetCurrentDBVersion() >= DataBaseVersion)
+			{
+				return false;
+			}
+			using (var connection = DependencyService.Get<ISQLiteService>().GetConnection())
+			{
+				connection.Execute("INSERT INTO Settings ([Key], [Value]) VALUES (?, ?)", "DataBaseVersion", DataBaseVersion.ToString());
 			}
 			return true;
 		}

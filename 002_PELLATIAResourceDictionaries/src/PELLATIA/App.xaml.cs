@@ -22,6 +22,8 @@ namespace PELLATIA
 
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
         {
+            // The tables exist before anything reads them (App.CheckUserStatus, the main area), also on an offline first start.
+            MigrationManager.CreateTables();
             containerRegistry.RegisterSingleton<Repository>();
             containerRegistry.RegisterSingleton<InAppPurchaseService>();
             containerRegistry.RegisterSingleton<IErrorLog, ErrorLogService>();

@@ -85,15 +85,20 @@ namespace BRINOFEN.Base.ViewModels.Content
 		}
 
 		/// <summary>
-		/// Shown (again): the pages that guard themselves with these flags are closed.
+		/// Shown (again): the pages that guard themselves with these flags are closed. An offline start ("connection=no")
+		/// with nothing to show opens NoConnectionPage.
 		/// </summary>
-		public override void OnNavigatedTo(INavigationParameters parameters)
+		public override async void OnNavigatedTo(INavigationParameters parameters)
 		{
 			Application.Current.Properties["IsExternalWebPageDisplayed"] = false;
 			Application.Current.Properties["IsReferencePoppOpen"] = false;
 			Application.Current.Properties["IsImageGalerryOpen"] = false;
 			PublishGesture();
 			CheckAccess();
+			if ((string)parameters["connection"] == "no" && Items.Count == 0)
+			{
+				await _navigationService.NavigateAsync("NoConnectionPage");
+			}
 		}
 
 		private void LoadItems(string positionNodeId)
