@@ -103,6 +103,21 @@ namespace PELLATIA.Tests
         }
 
         [Fact]
+        public void An_issue_not_yet_downloaded_is_downloaded_when_opened_from_the_menu_and_shows_its_articles()
+        {
+            using var app = new TestApp();
+            Reader(app);
+            OpenFromMenu(app, 0);
+            Assert.Contains("Winter safety checks", ((HtmlWebViewSource)Article(app, "7d2e3f40-0101-4c8d-8e21-000000000101").Source).Html);
+            Assert.Equal(1, app.App.Properties["DownloadAttemptsCount"]);
+            Assert.Contains(app.Resolve<Repository>().GetFoldersWithTimeStampsByParent(), f => f.Key == "5b0c1d2e-0001-4a7b-9c10-000000000001");
+
+            var slide = app.Shown.FindByName<ContentView>("Slide");
+            slide.GestureRecognizers.OfType<SwipeGestureRecognizer>().First().SendSwiped(slide, SwipeDirection.Left);
+            Assert.Equal("supplement.pdf", Assert.IsType<MXCustomPdfWebView>(slide.Content).Uri);
+        }
+
+        [Fact]
         public void A_paid_article_without_a_signed_in_user_opens_LoginPage()
         {
             using var app = new TestApp();

@@ -13,7 +13,7 @@ using Xamarin.Forms;
 namespace BRINOFEN.Base.Services
 {
 	/// <summary>
-	/// Downloads the first-run content packs and updates downloaded content.
+	/// Downloads the first-run content packs and issues opened before they were downloaded, and updates downloaded content.
 	/// </summary>
 	public class ContentManager
 	{
@@ -50,6 +50,24 @@ namespace BRINOFEN.Base.Services
 				{
 					return false;
 				}
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Downloads a folder that came as structure only (the request names just that folder, as an update does) and
+		/// marks it downloaded. False when the server could not be reached or the pack failed.
+		/// </summary>
+		public async Task<bool> DownloadFolder(string folderId)
+		{
+			var folders = new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>(folderId, "") };
+			if (!await DownloadAndImport(await _contentRepository.GetFolderPublishingType(folderId), folders, false, true, _ => { }))
+			{
+				return false;
+			}
+			using (var connection = DependencyService.Get<ISQLiteService>().GetConnection())
+			{
+				connection.Execute("UPDATE Folder SET IsDownloaded = 1 WHERE Id = ?", folderId);
 			}
 			return true;
 		}

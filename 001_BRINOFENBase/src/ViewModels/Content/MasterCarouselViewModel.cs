@@ -1,9 +1,11 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Threading.Tasks;
 using BRINOFEN.Base.Events;
 using BRINOFEN.Base.Infrastructure;
 using BRINOFEN.Base.Messages;
 using BRINOFEN.Base.Models;
+using BRINOFEN.Base.Services;
 using BRINOFEN.Base.ViewModels.MasterDetailRoot;
 using Prism.Events;
 using Prism.Navigation;
@@ -18,15 +20,17 @@ namespace BRINOFEN.Base.ViewModels.Content
 	{
 		private readonly Repository _contentRepository;
 		private readonly IEventAggregator _eventAggregator;
+		private readonly ContentManager _contentManager;
 		private string _nodeId;
 		private ObservableCollection<NodeBase> _items = new ObservableCollection<NodeBase>();
 		private int _position;
 
-		public MasterCarouselViewModel(INavigationService navigationService, Repository contentRepository, IEventAggregator eventAggregator)
+		public MasterCarouselViewModel(INavigationService navigationService, Repository contentRepository, IEventAggregator eventAggregator, ContentManager contentManager)
 			: base(navigationService)
 		{
 			_contentRepository = contentRepository;
 			_eventAggregator = eventAggregator;
+			_contentManager = contentManager;
 
 			_eventAggregator.GetEvent<OpenVideoPlayerPageEvent>().Subscribe(link => Open("VideoPlayerPage", "videoLink", link));
 			_eventAggregator.GetEvent<LoadExternalWebContentEvent>().Subscribe(url => Open("ExternalWebContentPage", "url", url));
@@ -34,7 +38,8 @@ namespace BRINOFEN.Base.ViewModels.Content
 			_eventAggregator.GetEvent<LoadReferenceEvent>().Subscribe(HandleLoadReference);
 			_eventAggregator.GetEvent<OpenImageGalleryEvent>().Subscribe(HandleOpenImageGallery);
 			_eventAggregator.GetEvent<SetCarouselPositionByIndexEvent>().Subscribe(HandleSetPosition);
-			_eventAggregator.GetEvent<ReloadCarouselContentEvent>().Subscribe(_ => LoadItems(Items.Count > Position ? Items[Position].Id : null));
+			_eventAggregator.GetEvent<ReloadCarouselContentEvent>().Subscribe(_ => ReloadItems());
+			_eventAggregator.GetEvent<UpdateRootTemplateAfterDownloadFromMenu>().Subscribe(ReloadItems);
 			_eventAggregator.GetEvent<ShouldGestureBeEnabledInsideCarousel>().Subscribe(PublishGesture);
 		}
 
@@ -86,7 +91,8 @@ namespace BRINOFEN.Base.ViewModels.Content
 
 		/// <summary>
 		/// Shown (again): the pages that guard themselves with these flags are closed. An offline start ("connection=no")
-		/// with nothing to show opens NoConnectionPage.
+		/// with nothing to show opens NoConnectionPage; so does an issue not downloaded yet (structure only) when offline,
+		/// else it is downloaded.
 		/// </summary>
 		public override async void OnNavigatedTo(INavigationParameters parameters)
 		{
@@ -95,10 +101,37 @@ namespace BRINOFEN.Base.ViewModels.Content
 			Application.Current.Properties["IsImageGalerryOpen"] = false;
 			PublishGesture();
 			CheckAccess();
-			if ((string)parameters["connection"] == "no" && Items.Count == 0)
+			var folder = parameters.ContainsKey("nodeId") ? _contentRepository.GetFolder(_nodeId) : null;
+			var notDownloaded = folder != null && folder.IsMasterFolder && !folder.IsDownloaded;
+			if ((string)parameters["connection"] == "no" && Items.Count == 0 || notDownloaded && !NetworkService.CheckNetworkStatus())
 			{
 				await _navigationService.NavigateAsync("NoConnectionPage");
 			}
+			else if (notDownloaded)
+			{
+				await DownloadIssue();
+			}
+		}
+
+		/// <summary>
+		/// Counts the attempt, downloads the issue and has every carousel reload; a failure shows the update failure text.
+		/// </summary>
+		private async Task DownloadIssue()
+		{
+			Application.Current.Properties["DownloadAttemptsCount"] = (int)Application.Current.Properties["DownloadAttemptsCount"] + 1;
+			if (await _contentManager.DownloadFolder(_nodeId))
+			{
+				_eventAggregator.GetEvent<UpdateRootTemplateAfterDownloadFromMenu>().Publish();
+			}
+			else
+			{
+				await _navigationService.NavigateAsync("GenericInfoPage", new NavigationParameters { { "key_title", "" }, { "key_message", "We couldn't update the content." } });
+			}
+		}
+
+		private void ReloadItems()
+		{
+			LoadItems(Items.Count > Position ? Items[Position].Id : null);
 		}
 
 		private void LoadItems(string positionNodeId)
