@@ -13,7 +13,9 @@ using BRINOFEN.Base.Views.Content;
 using BRINOFEN.Base.Views.Menu;
 using FormsVideoLibrary;
 using Rg.Plugins.Popup.Services;
+using PELLATIA.Droid.CustomRenderers;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace PELLATIA.Tests
@@ -100,6 +102,26 @@ namespace PELLATIA.Tests
             {
                 Console.SetOut(stdout);
             }
+        }
+
+        [Fact]
+        public void An_issue_not_yet_downloaded_is_downloaded_when_opened_from_the_menu_and_shows_its_articles_and_its_PDF_page_link_moves_the_carousel()
+        {
+            using var app = new TestApp();
+            Reader(app);
+            OpenFromMenu(app, 0);
+            Assert.Contains("Winter safety checks", ((HtmlWebViewSource)Article(app, "7d2e3f40-0101-4c8d-8e21-000000000101").Source).Html);
+            Assert.Equal(1, app.App.Properties["DownloadAttemptsCount"]);
+            Assert.Contains(app.Resolve<Repository>().GetFoldersWithTimeStampsByParent(), f => f.Key == "5b0c1d2e-0001-4a7b-9c10-000000000001");
+
+            var slide = app.Shown.FindByName<ContentView>("Slide");
+            slide.GestureRecognizers.OfType<SwipeGestureRecognizer>().First().SendSwiped(slide, SwipeDirection.Left);
+            var pdf = Assert.IsType<MXCustomPdfWebView>(slide.Content);
+            Assert.Equal("supplement.pdf", pdf.Uri);
+            Android.Webkit.WebView web = null;
+            Assert.True(app.RunUntil(() => (web = (Platform.GetRenderer(pdf) as MXCustomPdfWebViewRenderer)?.Control) != null));
+            Assert.True(web.WebViewClient.ShouldOverrideUrlLoading(web, "https://www.siteworksweekly.example/supplement/1"));
+            Article(app, "7d2e3f40-0101-4c8d-8e21-000000000101");
         }
 
         [Fact]

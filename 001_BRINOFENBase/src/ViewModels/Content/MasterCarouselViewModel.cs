@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Threading.Tasks;
 using BRINOFEN.Base.Events;
 using BRINOFEN.Base.Infrastructure;
 using BRINOFEN.Base.Messages;
 using BRINOFEN.Base.Models;
+using BRINOFEN.Base.Services;
 using BRINOFEN.Base.ViewModels.MasterDetailRoot;
 using Prism.Events;
 using Prism.Navigation;
@@ -19,17 +21,19 @@ namespace BRINOFEN.Base.ViewModels.Content
 	{
 		private readonly Repository _contentRepository;
 		private readonly IEventAggregator _eventAggregator;
+		private readonly ContentManager _contentManager;
 		private string _nodeId;
 		private ObservableCollection<NodeBase> _items = new ObservableCollection<NodeBase>();
 		private int _position;
 		private readonly List<SubscriptionToken> _subscriptions;
 		private bool _accessChecked;
 
-		public MasterCarouselViewModel(INavigationService navigationService, Repository contentRepository, IEventAggregator eventAggregator)
+		public MasterCarouselViewModel(INavigationService navigationService, Repository contentRepository, IEventAggregator eventAggregator, ContentManager contentManager)
 			: base(navigationService)
 		{
 			_contentRepository = contentRepository;
 			_eventAggregator = eventAggregator;
+			_contentManager = contentManager;
 
 			_subscriptions = new List<SubscriptionToken>
 			{
@@ -39,7 +43,8 @@ namespace BRINOFEN.Base.ViewModels.Content
 				_eventAggregator.GetEvent<LoadReferenceEvent>().Subscribe(HandleLoadReference),
 				_eventAggregator.GetEvent<OpenImageGalleryEvent>().Subscribe(HandleOpenImageGallery),
 				_eventAggregator.GetEvent<SetCarouselPositionByIndexEvent>().Subscribe(HandleSetPosition),
-				_eventAggregator.GetEvent<ReloadCarouselContentEvent>().Subscribe(_ => LoadItems(Items.Count > Position ? Items[Position].Id : null)),
+				_eventAggregator.GetEvent<ReloadCarouselContentEvent>().Subscribe(_ => ReloadItems()),
+				_eventAggregator.GetEvent<UpdateRootTemplateAfterDownloadFromMenu>().Subscribe(ReloadItems),
 				_eventAggregator.GetEvent<ShouldGestureBeEnabledInsideCarousel>().Subscribe(PublishGesture)
 			};
 		}
@@ -101,9 +106,11 @@ namespace BRINOFEN.Base.ViewModels.Content
 
 		/// <summary>
 		/// Shown (again): the pages that guard themselves with these flags are closed. Access is checked when the
-		/// carousel is first shown after Initialize (not on coming back, e.g. from a closed LoginPage).
+		/// carousel is first shown after Initialize (not on coming back, e.g. from a closed LoginPage). An offline start
+		/// ("connection=no") with nothing to show opens NoConnectionPage; so does an issue not downloaded yet (structure
+		/// only) when offline, else it is downloaded.
 		/// </summary>
-		public override void OnNavigatedTo(INavigationParameters parameters)
+		public override async void OnNavigatedTo(INavigationParameters parameters)
 		{
 			Application.Current.Properties["IsExternalWebPageDisplayed"] = false;
 			Application.Current.Properties["IsReferencePoppOpen"] = false;
@@ -114,6 +121,39 @@ namespace BRINOFEN.Base.ViewModels.Content
 				_accessChecked = true;
 				CheckAccess();
 			}
+			var folder = parameters.ContainsKey("nodeId") ? _contentRepository.GetFolder(_nodeId) : null;
+			var notDownloaded = folder != null && folder.IsMasterFolder && !folder.IsDownloaded;
+			if ((string)parameters["connection"] == "no" && Items.Count == 0 || notDownloaded && !NetworkService.CheckNetworkStatus())
+			{
+				await _navigationService.NavigateAsync("NoConnectionPage");
+			}
+			else if (notDownloaded)
+			{
+				await DownloadIssue();
+			}
+		}
+
+		/// <summary>
+		/// Counts the attempt, downloads the issue, has every carousel reload and checks access to the item shown; a failure
+		/// shows the update failure text.
+		/// </summary>
+		private async Task DownloadIssue()
+		{
+			Application.Current.Properties["DownloadAttemptsCount"] = (int)Application.Current.Properties["DownloadAttemptsCount"] + 1;
+			if (await _contentManager.DownloadFolder(_nodeId))
+			{
+				_eventAggregator.GetEvent<UpdateRootTemplateAfterDownloadFromMenu>().Publish();
+				CheckAccess();
+			}
+			else
+			{
+				await _navigationService.NavigateAsync("GenericInfoPage", new NavigationParameters { { "key_title", "" }, { "key_message", "We couldn't update the content." } });
+			}
+		}
+
+		private void ReloadItems()
+		{
+			LoadItems(Items.Count > Position ? Items[Position].Id : null);
 		}
 
 		private void LoadItems(string positionNodeId)
