@@ -51,6 +51,7 @@ namespace Android.Webkit
         {
             Url = baseUrl;
             Content = data;
+            Console.WriteLine($"Web view: {baseUrl} loaded \"{Title}\"");
             WebViewClient.OnPageStarted(this, baseUrl, null);
             Looper.Post(() => WebViewClient.OnPageFinished(this, baseUrl));
         }
