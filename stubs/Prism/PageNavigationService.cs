@@ -64,9 +64,7 @@ namespace Prism.Navigation
             var p = parameters ?? new NavigationParameters();
             Beneath.Remove(Leaf(popped));
             Beneath.Add(Leaf(popped), Top(false));
-            Call<INavigatedAware>(Leaf(popped), a => a.OnNavigatedFrom(p));
-            Call<INavigatedAware>(Top(true), a => a.OnNavigatedTo(p));
-            Destroy(popped);
+            WentBack(popped, p);
         });
 
         // Navigations of this service in progress: pages popped meanwhile are its own, others the device's (back key).
@@ -94,7 +92,12 @@ namespace Prism.Navigation
         internal static void SystemGoBack(Page popped)
         {
             if (_running > 0) return;
-            var p = new NavigationParameters();
+            WentBack(popped, new NavigationParameters());
+        }
+
+        // After a page went back: its view model and the one shown again are told, then the popped page is destroyed.
+        static void WentBack(Page popped, INavigationParameters p)
+        {
             Call<INavigatedAware>(Leaf(popped), a => a.OnNavigatedFrom(p));
             Call<INavigatedAware>(Top(true), a => a.OnNavigatedTo(p));
             Destroy(popped);
@@ -141,7 +144,7 @@ namespace Prism.Navigation
             else if (from == null)
             {
                 replaced.AddRange(PopupNavigation.Instance.PopupStack.Reverse().Append(Application.Current.MainPage));
-                foreach (var shown in PopupNavigation.Instance.PopupStack.ToList()) await PopupNavigation.Instance.RemovePageAsync(shown);
+                foreach (var shown in replaced.OfType<PopupPage>()) await PopupNavigation.Instance.RemovePageAsync(shown);
                 Application.Current.MainPage = page;
             }
             else if (from is MasterDetailPage masterDetail && !Modal(p))
