@@ -139,15 +139,14 @@ namespace Android.StandIn
             Console.WriteLine("Nothing to tap shows " + text);
         }
 
-        // The hardware back key: an open side menu closes; else the top popup, modal page or page of the navigation goes back.
+        // The hardware back key acts on what is on top: the top popup, else the top modal page, else an open side menu closes,
+        // else the main page's own navigation goes back.
         static void Back()
         {
             var main = Xamarin.Forms.Application.Current.MainPage;
             var popups = PopupNavigation.Instance.PopupStack;
             var modal = main.Navigation.ModalStack;
-            if (main is MasterDetailPage md && md.IsPresented)
-                md.IsPresented = false;
-            else if (popups.Count > 0)
+            if (popups.Count > 0)
             {
                 if (!popups[popups.Count - 1].SendBackButtonPressed()) PopupNavigation.Instance.PopAsync();
             }
@@ -155,6 +154,8 @@ namespace Android.StandIn
             {
                 if (!modal[modal.Count - 1].SendBackButtonPressed()) main.Navigation.PopModalAsync(false);
             }
+            else if (main is MasterDetailPage md && md.IsPresented)
+                md.IsPresented = false;
             else if (!main.SendBackButtonPressed())
                 Console.WriteLine("Back: nothing to go back to");
         }
