@@ -114,7 +114,8 @@ public static class CmsServer
 				["TableName"] = Quote(n.Table)
 			}));
 		}
-		foreach (var r in content.Rows.Where(r => byId.TryGetValue(r["ParentId"], out var n) && full.Contains(IssueOf(n))))
+		// A row comes with its ParentId's issue; one with no such column (a form, a form question) names its node as Parent.
+		foreach (var r in content.Rows.Where(r => byId.TryGetValue(r.Parent ?? r["ParentId"], out var n) && full.Contains(IssueOf(n))))
 		{
 			statements.Add(Insert(r.Table, Values(r, images, files, request)));
 		}

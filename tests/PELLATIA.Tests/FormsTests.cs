@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using BRINOFEN.Base;
@@ -15,18 +17,6 @@ namespace PELLATIA.Tests
     {
         const string Article = "7d2e3f40-0201-4c8d-8e21-000000000201";
 
-        // Forms and an article's test, as a data pack brings them.
-        static void AddForms(Repository repository) => repository.StandaloneBulkTransaction(new[]
-        {
-            "INSERT INTO Form (Id, FormType, QuestionIds) VALUES ('f1', 'PlannedLearning', 'q-title,q-notes,q-type,q-hours')",
-            "INSERT INTO FormQuestion VALUES ('q-title', 'ShortText', 'Title', NULL)",
-            "INSERT INTO FormQuestion VALUES ('q-notes', 'LongText', 'What will you learn?', NULL)",
-            "INSERT INTO FormQuestion VALUES ('q-type', 'SelectList', 'Activity', '[\"Course\",\"Conference\"]')",
-            "INSERT INTO FormQuestion VALUES ('q-hours', 'CPDPoints', 'Hours', '1.5')",
-            "INSERT INTO FormQuestion VALUES ('m1', 'SelectList', 'Which loads need a permit?', '[\"All\",\"Abnormal\"]')",
-            $"INSERT INTO MCQTest VALUES ('{Article}', 'm1')",
-        }.ToList());
-
         static T Field<T>(TestApp app, string questionId) where T : View =>
             All(app.Shown).OfType<T>().Single(v => v.BindingContext is FormQuestion q && q.Id == questionId);
 
@@ -43,22 +33,22 @@ namespace PELLATIA.Tests
         {
             using var app = Started();
             var repository = app.Resolve<Repository>();
-            AddForms(repository);
             _ = app.App.UserDataManager; // made now (not at the first 20 s tick), so the save's event syncs at once
             Menu<CpdOptionsPageViewModel>(app, "CPD options");
             Button(Top(app), "Planned learning").SendClicked();
-            var form = Open<GenericFormPageViewModel>(app, vm => vm.Questions?.Count == 4);
+            var form = Open<GenericFormPageViewModel>(app, vm => vm.Questions?.Count == 5);
 
             Field<Entry>(app, "q-title").Text = "Site visit";
+            Field<DatePicker>(app, "q-date").Date = new DateTime(2025, 1, 20);
             foreach (var text in new[] { "Scaffold checks", "Scaffold and crane checks" })
             {
-                Field<Button>(app, "q-notes").SendClicked();
+                Field<Button>(app, "q-plan").SendClicked();
                 Open<TextEditorPageViewModel>(app);
                 All(app.Shown).OfType<Editor>().Single().Text = text;
                 Button(app.Shown, "Done").SendClicked();
                 Open<GenericFormPageViewModel>(app);
             }
-            Choose(app, "q-type", "Conference");
+            Choose(app, "q-activity", "Conference");
             var hours = Field<Entry>(app, "q-hours");
             hours.Text = "2";
             hours.SendCompleted();
@@ -70,7 +60,8 @@ namespace PELLATIA.Tests
             Assert.True(app.RunUntil(() => File.Exists(onServer) && repository.GetUserContentForUserId(UserId).Any(r => r.Id[0] != '-')));
             var record = repository.GetUserContentForUserId(UserId).Single();
             Assert.Equal(("PlannedLearning", null), (record.ContentType, record.ArticleId));
-            Assert.Equal(new[] { "Site visit", "Scaffold and crane checks", "Conference", "2" }, form.Questions.Select(q => q.Text));
+            Assert.Equal(new[] { "Site visit", "Conference", "Scaffold and crane checks", "2" }, form.Questions.Where(q => q.Id != "q-date").Select(q => q.Text));
+            Assert.Equal(new DateTime(2025, 1, 20), DateTime.Parse(form.Questions[1].Text, CultureInfo.InvariantCulture));
             Assert.Contains("\"Points\":3.0", record.Content);
             Assert.Contains("Scaffold and crane checks", record.Content);
             Assert.Contains(record.Id, File.ReadAllText(onServer));
@@ -81,7 +72,12 @@ namespace PELLATIA.Tests
         {
             using var app = Started();
             var repository = app.Resolve<Repository>();
-            AddForms(repository);
+            // An article's test, which the CMS stand-in's content does not hold.
+            repository.StandaloneBulkTransaction(new[]
+            {
+                "INSERT INTO FormQuestion VALUES ('m1', 'SelectList', 'Which loads need a permit?', '[\"All\",\"Abnormal\"]')",
+                $"INSERT INTO MCQTest VALUES ('{Article}', 'm1')",
+            }.ToList());
             var menu = (BaseViewModel)((MasterDetailPage)app.App.MainPage).Master.BindingContext;
             menu.NavigateCommand.Execute($"CpdOptionsPage?{CpdOptionsPageViewModel.KEY_ARTICLE_ID}={Article}");
             Assert.True(Open<CpdOptionsPageViewModel>(app).ArticleHasMcq);
