@@ -39,7 +39,6 @@ namespace PELLATIA.Tests
             var form = Open<GenericFormPageViewModel>(app, vm => vm.Questions?.Count == 5);
 
             Field<Entry>(app, "q-title").Text = "Site visit";
-            Field<DatePicker>(app, "q-date").Date = new DateTime(2025, 1, 20);
             foreach (var text in new[] { "Scaffold checks", "Scaffold and crane checks" })
             {
                 Field<Button>(app, "q-plan").SendClicked();
@@ -61,7 +60,8 @@ namespace PELLATIA.Tests
             var record = repository.GetUserContentForUserId(UserId).Single();
             Assert.Equal(("PlannedLearning", null), (record.ContentType, record.ArticleId));
             Assert.Equal(new[] { "Site visit", "Conference", "Scaffold and crane checks", "2" }, form.Questions.Where(q => q.Id != "q-date").Select(q => q.Text));
-            Assert.Equal(new DateTime(2025, 1, 20), DateTime.Parse(form.Questions[1].Text, CultureInfo.InvariantCulture));
+            Assert.Equal(DateTime.Today, DateTime.Parse(form.Questions[1].Text, CultureInfo.InvariantCulture));
+            Assert.Contains(form.Questions[1].Text, record.Content);
             Assert.Contains("\"Points\":3.0", record.Content);
             Assert.Contains("Scaffold and crane checks", record.Content);
             Assert.Contains(record.Id, File.ReadAllText(onServer));
