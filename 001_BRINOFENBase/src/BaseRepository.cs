@@ -16,7 +16,7 @@ namespace BRINOFEN.Base
             return action(connection);
         }
 
-        public List<T> GetQuery<T>(string sql) where T : new() => Run(c => c.Query<T>(sql));
+        public List<T> GetQuery<T>(string sql, params object[] args) where T : new() => Run(c => c.Query<T>(sql, args));
 
         public bool ExecuteScalarCommand(string sql)
         {

@@ -148,7 +148,7 @@ namespace BRINOFEN.Base
             if (parentFolder == null) {
                 return string.Empty;
             }
-            return parentFolder.IsMasterFolder ? parentFolder.Id : GetParentFolderForNodeId(parentFolder.Id).Id;
+            return parentFolder.IsMasterFolder ? parentFolder.Id : GetParentFolderForNodeId(parentFolder.Id)?.Id ?? string.Empty;
         }
 
         public string GetTitleForArticleHtml(string articleId)
@@ -172,7 +172,7 @@ namespace BRINOFEN.Base
         {
             string query = $"SELECT a.Content FROM ArticleHtml a WHERE a.Id = '{articleId}'";
             var result = (await baseRepoAsync.GetQueryAsync<ArticleHtml>(query)).FirstOrDefault();
-            return result.Content;
+            return result == null ? string.Empty : result.Content;
         }
 
         public List<ArticleHtml> GetArticleHtmlsByQuery(string query)
@@ -189,7 +189,7 @@ namespace BRINOFEN.Base
         public string GetContentPathForArticlePdf(string articleId)
         {
             string query = $"SELECT a.PdfFileLocation FROM ArticlePdf a WHERE a.Id = '{articleId}'";
-            return baseRepo.GetQuery<ArticlePdf>(query).FirstOrDefault().PdfFileLocation;
+            return baseRepo.GetQuery<ArticlePdf>(query).FirstOrDefault()?.PdfFileLocation ?? string.Empty;
         }
 
         public string GetArticleParentName(string itemId)
@@ -212,7 +212,7 @@ namespace BRINOFEN.Base
         public ArticleHtml GetFirstArticleFromIssue(string nodeId)
         {
             var structure = GetStructure(nodeId);
-            var article = GetArticleHtml(structure.Id);
+            var article = structure == null ? null : GetArticleHtml(structure.NodeId);
             return article;
         }
 
@@ -406,9 +406,9 @@ namespace BRINOFEN.Base
             var query = $@"SELECT f.PublishedDate FROM Folder f
             INNER JOIN Structure s
             ON s.NodeId = f.Id
-            WHERE f.PublishedDate Not null
+            WHERE f.PublishedDate Not null AND s.ParentId = ?
             ORDER BY f.PublishedDate DESC";
-            var folders = baseRepo.GetQuery<Folder>(query);
+            var folders = baseRepo.GetQuery<Folder>(query, publicationId);
             if (folders == null || folders.Count == 0)
             {
                 return null;
@@ -422,8 +422,9 @@ namespace BRINOFEN.Base
             var query = $@"SELECT f.Id, f.Name, f.PublishedDate FROM Folder f
             INNER JOIN Structure s
             ON s.NodeId = f.Id
+            WHERE s.ParentId = ?
             ORDER BY f.PublishedDate DESC";
-            var folders = baseRepo.GetQuery<Folder>(query);
+            var folders = baseRepo.GetQuery<Folder>(query, publicationId);
             if (folders == null || folders.Count == 0)
             {
                 return null;
@@ -487,14 +488,14 @@ namespace BRINOFEN.Base
         }
         public WidgetLayout GetWidgetLayoutById(string widgetLayoutId)
         {
-            var query = "SELECT * FROM WidgetLayout WHERE Id = " + widgetLayoutId;
-            return baseRepo.GetQuery<WidgetLayout>(query).FirstOrDefault();
+            var query = "SELECT * FROM WidgetLayout WHERE Id = ?";
+            return baseRepo.GetQuery<WidgetLayout>(query, widgetLayoutId).FirstOrDefault();
         }
 
         public Widget GetWidgetById(string widgetId)
         {
-            var query = "SELECT * FROM Widget WHERE Id = " + widgetId;
-            return baseRepo.GetQuery<Widget>(query).FirstOrDefault();
+            var query = "SELECT * FROM Widget WHERE Id = ?";
+            return baseRepo.GetQuery<Widget>(query, widgetId).FirstOrDefault();
         }
 
         /// <summary>
@@ -1295,12 +1296,11 @@ namespace BRINOFEN.Base
         }
 
         public string SaveCurrentUserEmail(string email) {
-            string query = $"UPDATE User a SET Email = '{EscapeSql(email)}' a WHERE a.IsCurrentUser = '1'";
-            var result = baseRepo.GetQuery<AppUser>(query);
-            if (result == null) {
+            string query = $"UPDATE User SET UserEmail = '{EscapeSql(email)}' WHERE IsCurrentUser = '1'";
+            if (!ExecuteSQLCommand(query)) {
                 return null;
             }
-            return result.FirstOrDefault()?.UserEmail;
+            return GetCurrentUser()?.UserEmail;
         }
         #endregion
         #region VERSIONS

@@ -82,7 +82,7 @@ namespace Android.App
 
     public class Notification : Java.Lang.Object
     {
-        internal string Title, Text;
+        internal string Title, Text, ChannelId;
         public PendingIntent ContentIntent { get; internal set; }
 
         public class Builder
@@ -94,19 +94,37 @@ namespace Android.App
             public Builder SetContentText(string text) { n.Text = text; return this; }
             public Builder SetAutoCancel(bool autoCancel) => this;
             public Builder SetContentIntent(PendingIntent intent) { n.ContentIntent = intent; return this; }
+            public Builder SetChannelId(string channelId) { n.ChannelId = channelId; return this; }
             public Notification Build() => n;
         }
+    }
+
+    public enum NotificationImportance { Default = 3 }
+
+    public class NotificationChannel : Java.Lang.Object
+    {
+        public NotificationChannel(string id, string name, NotificationImportance importance) => Id = id;
+        public string Id { get; }
     }
 
     public class NotificationManager
     {
         static readonly NotificationManager instance = new NotificationManager();
         readonly Dictionary<int, Notification> shown = new Dictionary<int, Notification>();
+        readonly HashSet<string> channels = new HashSet<string>();
         public static NotificationManager FromContext(Context context) => instance;
 
-        // The notification shade: a notification replaces the one with its id; each is also logged.
+        public void CreateNotificationChannel(NotificationChannel channel) => channels.Add(channel.Id);
+
+        // The notification shade: a notification replaces the one with its id; each is also logged. As on Android 8 and
+        // newer, one without a created channel is dropped.
         public void Notify(int id, Notification notification)
         {
+            if (notification.ChannelId == null || !channels.Contains(notification.ChannelId))
+            {
+                Console.WriteLine($"Notification {id} dropped: no channel {notification.ChannelId}");
+                return;
+            }
             shown[id] = notification;
             Console.WriteLine($"Notification {id}: {notification.Title}: {notification.Text}");
         }

@@ -14,6 +14,7 @@ using Android.App;
 using Android.Content;
 using Android.Graphics.Drawables;
 using Android.OS;
+using Android.Text;
 using Android.Views;
 using Android.Widget;
 using Xamarin.Forms.Internals;
@@ -255,6 +256,14 @@ namespace Xamarin.Forms.Platform.Android
     {
         public EntryRenderer(Context context) : base(context) { }
         protected override FormsEditText CreateNativeControl() => new FormsEditText(Context);
+
+        // The input type that the entry's keyboard asks for.
+        protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement != null)
+                Control.SetRawInputType(InputTypes.ClassText | (e.NewElement.Keyboard == Keyboard.Email ? InputTypes.TextVariationEmailAddress : 0));
+        }
     }
 
     public class EditorRenderer : ViewRenderer<Editor, FormsEditText>

@@ -19,7 +19,15 @@ namespace Android.OS
     public static class Build
     {
         public static string Model => Environment.MachineName;
+
+        // The device runs Android 13, the manifest's target.
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt => (BuildVersionCodes)33;
+        }
     }
+
+    public enum BuildVersionCodes { O = 26 }
 
     // The main thread's message queue: posted actions and timers run when the host pumps it.
     public static class Looper
@@ -117,7 +125,7 @@ namespace Android.Util
 namespace Android.Text
 {
     [Flags]
-    public enum InputTypes { TextVariationEmailAddress = 0x20, TextFlagNoSuggestions = 0x80000 }
+    public enum InputTypes { ClassText = 0x1, TextVariationEmailAddress = 0x20, TextFlagNoSuggestions = 0x80000 }
 }
 
 namespace Android.Animation

@@ -1,8 +1,11 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Android.StandIn;
 using BRINOFEN.Base;
+using BRINOFEN.Base.Models.Enums;
+using BRINOFEN.Base.Services;
 using BRINOFEN.Base.ViewModels;
 using BRINOFEN.Base.ViewModels.Content;
 using SQLite;
@@ -48,13 +51,28 @@ namespace PELLATIA.Tests
             Menu<SettingsPageViewModel>(app, "Settings");
             Button(app.Shown, "Check for update").SendClicked();
             Open<SettingsPageViewModel>(app, vm => vm.ContentUpdateMessage == "All content is up to date");
-            Assert.Equal("Ring road bridge reopens", app.Resolve<Repository>().GetArticleHtml("7d2e3f40-0201-4c8d-8e21-000000000201").Name);
+            var updated = app.Resolve<Repository>().GetArticleHtml("7d2e3f40-0201-4c8d-8e21-000000000201");
+            Assert.Equal(("Ring road bridge reopens", new DateTime(2025, 1, 20, 8, 0, 0)), (updated.Name, updated.UpdatedDateTime));
 
             app.StopCms();
             var errors = Count(app, "ErrorLog");
             Button(app.Shown, "Check for update").SendClicked();
             Open<SettingsPageViewModel>(app, vm => vm.ContentUpdateMessage == "We couldn't update the content.");
             Assert.True(Count(app, "ErrorLog") > errors);
+        }
+
+        [Fact]
+        public void A_managed_download_tries_three_times_with_the_server_down_and_then_gives_up()
+        {
+            using var app = new TestApp();
+            MainArea(app);
+            app.StopCms();
+            var errors = Count(app, "ErrorLog");
+
+            var download = app.Resolve<HttpService>().ManagedDownloadFilePost(ServiceUrl.Get("CONTENT_URL"), ContentPublishingType.IssueBased, 1);
+            Assert.True(app.RunUntil(() => download.IsCompleted, 30));
+            Assert.StartsWith("Error: ", download.Result);
+            Assert.Equal(errors + 3, Count(app, "ErrorLog"));
         }
     }
 }

@@ -39,11 +39,14 @@ namespace PELLATIA.Tests
             var form = Open<GenericFormPageViewModel>(app, vm => vm.Questions?.Count == 5);
 
             Field<Entry>(app, "q-title").Text = "Site visit";
-            foreach (var text in new[] { "Scaffold checks", "Scaffold and crane checks" })
+            string previous = null;
+            foreach (var text in new[] { "Scaffold & hoist checks", "Scaffold and crane checks" })
             {
                 Field<Button>(app, "q-plan").SendClicked();
                 Open<TextEditorPageViewModel>(app);
-                All(app.Shown).OfType<Editor>().Single().Text = text;
+                var editor = All(app.Shown).OfType<Editor>().Single();
+                Assert.Equal(previous, editor.Text);
+                editor.Text = previous = text;
                 Button(app.Shown, "Done").SendClicked();
                 Open<GenericFormPageViewModel>(app);
             }

@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Android.StandIn;
 using BRINOFEN.Base;
+using BRINOFEN.Base.Events;
 using BRINOFEN.Base.CustomRenderers;
 using BRINOFEN.Base.Models.Profile;
 using BRINOFEN.Base.ViewModels;
@@ -14,6 +16,7 @@ using BRINOFEN.Base.Views.Menu;
 using FormsVideoLibrary;
 using Rg.Plugins.Popup.Services;
 using PELLATIA.Droid.CustomRenderers;
+using Prism.Events;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -182,6 +185,45 @@ namespace PELLATIA.Tests
             settings.ClosePage.Execute(null);
 
             Assert.Contains("class=\"font-large\"", ((HtmlWebViewSource)Article(app, Article2).Source).Html);
+        }
+
+        [Fact]
+        public void Issues_whose_names_hold_an_ampersand_keep_their_whole_titles_opened_from_a_slide_and_from_the_menu()
+        {
+            var names = new[] { "Issue 1 - Roads & Rail", "Issue 2 - Roads & Bridges" };
+            using var app = new TestApp();
+            Reader(app);
+            for (var i = 0; i < 2; i++)
+                app.Resolve<Repository>().ExecuteSQLCommand($"UPDATE Folder SET Name = '{names[i]}' WHERE Id = '5b0c1d2e-000{i + 1}-4a7b-9c10-00000000000{i + 1}'");
+            var shown = app.Shown;
+            Host.Start(typeof(PELLATIA.Droid.MainActivity).Assembly);
+            Assert.True(app.RunUntil(() => app.Shown != shown && app.Shown is MasterCarousel));
+            shown = app.Shown;
+            var slide = shown.FindByName<ContentView>("Slide");
+            slide.GestureRecognizers.OfType<SwipeGestureRecognizer>().First().SendSwiped(slide, SwipeDirection.Left);
+            Assert.True(app.RunUntil(() => StartTests.All(shown).OfType<ListView>().Any()));
+
+            StartTests.All(shown).OfType<ListView>().Single().NotifyRowTapped(0, null);
+            Assert.True(app.RunUntil(() => app.Shown is MasterCarousel && app.Shown.Title == names[1]));
+            OpenFromMenu(app, 0);
+            Assert.True(app.RunUntil(() => app.Shown is MasterCarousel && app.Shown.Title == names[0]));
+        }
+
+        [Fact]
+        public void With_the_publisher_root_the_access_token_goes_only_to_publisher_links_and_joins_their_query()
+        {
+            using var app = new TestApp();
+            StartTests.MainArea(app);
+            app.App.Resources["RootParentId"] = "DED61579-D9E8-470D-862E-0EF88E9283E4";
+            app.App.Properties["UserAccessToken"] = "t1";
+            foreach (var (url, expected) in new[] { ("https://journals.publisher.example/view?id=1", "https://journals.publisher.example/view?id=1&login=t1"),
+                ("https://www.example.com/cite?doi=dx.doi.org/10.1/x", null) })
+            {
+                app.Resolve<IEventAggregator>().GetEvent<LoadExternalWebContentEvent>().Publish(url);
+                Assert.Equal(expected, SettingsTests.Open<ExternalWebContentPageViewModel>(app).SourceUrl);
+                StartTests.Button(app.Shown, "Close").SendClicked();
+                Assert.True(app.RunUntil(() => app.Shown is MasterCarousel));
+            }
         }
     }
 }

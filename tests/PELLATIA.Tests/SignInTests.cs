@@ -42,6 +42,15 @@ namespace PELLATIA.Tests
             Enter(app, name, password);
         }
 
+        // A brand's login view model on a page of its own, opened from Settings.
+        static T BrandLogin<T>(TestApp app) where T : class
+        {
+            ((IContainerRegistry)app.App.Container).RegisterForNavigation<ContentPage, T>(typeof(T).Name);
+            MainArea(app);
+            Menu<SettingsPageViewModel>(app, "Settings").NavigateCommand.Execute(typeof(T).Name);
+            return Open<T>(app);
+        }
+
         static GenericInfoPageViewModel Info(TestApp app, string title) => Open<GenericInfoPageViewModel>(app, vm => vm.Title == title);
 
         [Fact]
@@ -129,10 +138,7 @@ namespace PELLATIA.Tests
         public void A_brand_login_view_model_checks_its_fields_then_signs_in_through_the_same_service()
         {
             using var app = new TestApp();
-            ((IContainerRegistry)app.App.Container).RegisterForNavigation<ContentPage, GARRALINLoginPageViewModel>("GarralinLogin");
-            MainArea(app);
-            Menu<SettingsPageViewModel>(app, "Settings").NavigateCommand.Execute("GarralinLogin");
-            var login = Open<GARRALINLoginPageViewModel>(app);
+            var login = BrandLogin<GARRALINLoginPageViewModel>(app);
 
             login.CredentialOne = " " + Reader;
             login.Login.Execute(null);
@@ -142,6 +148,25 @@ namespace PELLATIA.Tests
             login.Login.Execute(null);
             Open<SettingsPageViewModel>(app);
             Assert.Equal("PELLATIA", app.Resolve<Repository>().GetCurrentUser().PermissionList);
+        }
+
+        [Fact]
+        public void The_SI_login_stores_the_token_of_a_new_user()
+        {
+            using var app = new TestApp();
+            var login = BrandLogin<SILoginPageViewModel>(app);
+            (login.CredentialOne, login.CredentialTwo) = (Reader, "read-2026");
+            login.Login.Execute(null);
+            Open<SettingsPageViewModel>(app);
+            Assert.Equal("tok-reader-1", app.Resolve<Repository>().GetCurrentUser().UserToken);
+        }
+
+        [Fact]
+        public void The_TalraRen_login_ignores_a_page_without_its_secret()
+        {
+            using var app = new TestApp();
+            BrandLogin<TalraRenLoginPageViewModel>(app).CheckUserValidationSecret("<html><body>Session: signed out</body></html>");
+            Assert.Null(app.Resolve<Repository>().GetCurrentUser());
         }
     }
 }

@@ -48,7 +48,7 @@ namespace BRINOFEN.Base.Models
         public string WebLink { get; set; }
         public string UpdatedDate { get; set; }
         /// <summary>
-        /// Parses PublishedDate, not UpdatedDate, so it always equals PublishedDateTime.
+        /// Parses UpdatedDate in the same format as PublishedDateTime.
         /// </summary>
         public DateTime UpdatedDateTime
         {
@@ -56,7 +56,7 @@ namespace BRINOFEN.Base.Models
             {
                 // Throws FormatException if the string does not match the exact format, including
                 // the three millisecond digits.
-                return DateTime.ParseExact(PublishedDate, "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+                return DateTime.ParseExact(UpdatedDate, "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
             }
         }
 
@@ -153,7 +153,7 @@ namespace BRINOFEN.Base.Models
 
             // Injects the font stylesheet and viewport just before the head closes; nothing is
             // added if the HTML has no "</head>".
-            article = article.Replace("</head>", "<link rel=\"stylesheet\" type=\"text/css\" href=\"EmbeddedAppFonts.css\"><meta name=\"viewport\" content=\"initial-scale=1.0\"/></ head>");
+            article = article.Replace("</head>", "<link rel=\"stylesheet\" type=\"text/css\" href=\"EmbeddedAppFonts.css\"><meta name=\"viewport\" content=\"initial-scale=1.0\"/></head>");
 
             article = article.Replace("[APP_LOCAL_PATH]", pathToEmbeddedFonts);
 

@@ -52,7 +52,7 @@ namespace BRINOFEN.Base.Services
 					await Task.Delay(4000);
 				}
 			}
-			while (result.Contains("Error: "));
+			while (result.Contains("Error: ") && retries < 3);
 			return result;
 		}
 
@@ -307,7 +307,7 @@ namespace BRINOFEN.Base.Services
 			{
 				client = new HttpClient();
 
-				var content = new StringContent(jsonObject.ToString(), Encoding.UTF8, "application/json");
+				var content = new StringContent(jsonObject?.ToString() ?? string.Empty, Encoding.UTF8, "application/json");
 				using (HttpResponseMessage response = await client.PostAsync(URL, content))
 				{
 					if (response.StatusCode == HttpStatusCode.OK)
@@ -425,7 +425,7 @@ namespace BRINOFEN.Base.Services
 				var content = new StringContent(jsonObject.ToString(), Encoding.UTF8, "application/json");
 				client.DefaultRequestHeaders.Add("ContentType", "application/json");
 
-				using (HttpResponseMessage response = await client.GetAsync(URL))
+				using (HttpResponseMessage response = await client.SendAsync(new HttpRequestMessage(HttpMethod.Get, URL) { Content = content }))
 				{
 					if (response.IsSuccessStatusCode)
 					{

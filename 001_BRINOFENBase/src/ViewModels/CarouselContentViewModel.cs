@@ -27,7 +27,7 @@ namespace BRINOFEN.Base.ViewModels
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
-        public int Position { get { return position; } set { position = value; if (PropertyChanged != null) { PropertyChanged(this, new PropertyChangedEventArgs("Position")); } } }
+        public int Position { get { return position; } set { SetProperty(ref position, value); } }
 
         public ObservableCollection<NodeBase> Pages { get; set; }
 

@@ -81,7 +81,7 @@ namespace BRINOFEN.Base.ViewModels
             }
             Application.Current.Properties["textEditorOpen"] = true;
 
-            NavigationParameters navigationParameters = new NavigationParameters($"id={questionIdAndText.Id}&text={questionIdAndText.Text}");
+            NavigationParameters navigationParameters = new NavigationParameters { { "id", questionIdAndText.Id }, { "text", questionIdAndText.Text } };
 			_navigationService.NavigateAsync("TextEditorPage", navigationParameters);
 		}
 

@@ -342,7 +342,7 @@ namespace BRINOFEN.Base.ViewModels
             var answer = await ConfirmEvent("Warning!", (string)Application.Current.Resources["ResetAppWarningMessage"], "Reset app", "Cancel");
             if (answer)
             {
-                _navigationService.GoBackAsync();
+                await _navigationService.GoBackAsync();
                 _contentRepository.ResetAppDatabase();
                 await _navigationService.NavigateAsync("InitialDataLoadingPage");
             }

@@ -98,11 +98,16 @@ namespace PELLATIA
             InitializeComponent();
             try
             {
-                await NavigationService.NavigateAsync("InitialDataLoadingPage");
+                // Prism reports a failed navigation in its result.
+                var result = await NavigationService.NavigateAsync("InitialDataLoadingPage");
+                if (!result.Success)
+                {
+                    Container.Resolve<IErrorLog>().LogExceptionToService(result.Exception);
+                }
             }
             catch (Exception ex)
             {
-                var exception = ex.Message;
+                Container.Resolve<IErrorLog>().LogExceptionToService(ex);
             }
         }
 

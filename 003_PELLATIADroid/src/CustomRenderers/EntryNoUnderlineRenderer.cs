@@ -28,7 +28,7 @@ namespace PELLATIA.Droid.CustomRenderers
                 GradientDrawable gd = new GradientDrawable();
                 gd.SetColor((int)Android.Graphics.Color.Transparent);
                 Control.SetBackground(gd);
-                Control.SetRawInputType(InputTypes.TextFlagNoSuggestions);
+                Control.SetRawInputType(Control.InputType | InputTypes.TextFlagNoSuggestions);
                 Control.SetHintTextColor(popupHintColor.ToAndroid());
                 // Padding is in raw pixels, so its visual size varies with screen density.
                 Control.SetPadding(7, 20, 7, 20);
@@ -41,8 +41,8 @@ namespace PELLATIA.Droid.CustomRenderers
                     Control.SetTypeface(tf, TypefaceStyle.Normal);
                 }
 
-                // This call replaces the input type set above with the email variation.
-                Control.SetRawInputType(InputTypes.TextVariationEmailAddress);
+                // Email entries keep the email variation on top of the input type set above.
+                if (Element.Keyboard == Keyboard.Email) Control.SetRawInputType(Control.InputType | InputTypes.TextVariationEmailAddress);
             }
         }
 

@@ -32,8 +32,10 @@ namespace PELLATIA.Droid.CustomRenderers
 
             if (Control != null)
             {
-                // Runs on every property change, so the handlers are added again each time.
+                // Runs on every property change, so the handlers are removed before they are added again.
+                Control.Touch -= ExtendedWebViewRenderer_Touch;
                 Control.Touch += ExtendedWebViewRenderer_Touch;
+                Control.ScrollChange -= Control_ScrollChange;
                 Control.ScrollChange += Control_ScrollChange;
 
                 if (_mxWebView.OverrideUrls)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Android.App;
 using Android.Content;
+using Android.OS;
 using Android.Util;
 using Firebase.Messaging;
 
@@ -14,6 +15,7 @@ namespace PELLATIA.Droid.Services
     public class FirebasePNService : FirebaseMessagingService
     {
         const string TAG = "PELLATIAFirebaseMsgService";
+        const string CHANNEL_ID = "PELLATIANotifications";
 
         public override void OnNewToken(string p0)
         {
@@ -24,9 +26,9 @@ namespace PELLATIA.Droid.Services
         {
             base.OnMessageReceived(message);
             Log.Debug(TAG, "From: " + message.From);
-            // GetNotification returns null for data-only messages, and this line dereferences it.
-            Log.Debug(TAG, "Notification Message Body: " + message.GetNotification().Body);
-            SendNotification(message.GetNotification().Body, message.Data, message.GetNotification().Title);
+            // GetNotification returns null for data-only messages, which then show with their data alone.
+            Log.Debug(TAG, "Notification Message Body: " + message.GetNotification()?.Body);
+            SendNotification(message.GetNotification()?.Body, message.Data, message.GetNotification()?.Title);
         }
 
         void SendNotification(string messageBody, IDictionary<string, string> data, string title)
@@ -49,6 +51,12 @@ namespace PELLATIA.Droid.Services
                                 .SetContentIntent(pendingIntent);
 
             var notificationManager = NotificationManager.FromContext(this);
+            // Android 8 and newer show a notification only on a channel that the app has created.
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
+            {
+                notificationManager.CreateNotificationChannel(new NotificationChannel(CHANNEL_ID, "Notifications", NotificationImportance.Default));
+                notificationBuilder.SetChannelId(CHANNEL_ID);
+            }
             notificationManager.Notify(0, notificationBuilder.Build());
         }
     }

@@ -28,10 +28,13 @@ namespace BRINOFEN.Base.Events.CustomEventListeners
         private void OnPanUpdated(object sender, PanUpdatedEventArgs e)
         {
             var pannedView = (View)sender;
-            // Started and Canceled fall through with no callback, so a canceled pan reports
-            // nothing.
+            // Started clears the previous pan's totals; Canceled falls through with no callback,
+            // so a canceled pan reports nothing.
             switch (e.StatusType)
             {
+                case GestureStatus.Started:
+                    translatedX = translatedY = 0;
+                    break;
                 // TotalX and TotalY are cumulative from the pan's start, so the last Running
                 // values describe the whole drag.
                 case GestureStatus.Running:

@@ -175,7 +175,8 @@ namespace BRINOFEN.Base.ViewModels.MasterDetailRoot
 			catch (Exception ex)
 			{
                 // Failures, including an unknown content type name, are posted to both error logs
-                // instead of being rethrown.
+                // instead of being rethrown; closing the slides then leaves this page.
+                IsDownloadingInitialContent = false;
                 await _errorLog.PostErrorMessage(_contentRepository, ex.Message, ex.StackTrace);
                 _errorLog.LogExceptionToService(ex);
             }

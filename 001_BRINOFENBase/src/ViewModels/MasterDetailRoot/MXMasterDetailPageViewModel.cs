@@ -90,15 +90,14 @@ namespace BRINOFEN.Base.ViewModels.MasterDetailRoot
 
         private async void HandleContentNavigation(ContentNavigationMessage message)
         {
-            // Values are put into a query string without escaping, so a title containing '&' or
-            // '=' would split into extra parameters.
-            var navigationParams = new NavigationParameters($"nodeId={message.NodeId}&nodeTitle={message.NodeTitle}&nodeGroupName={message.NodeGroupName}");
+            // Values are added one by one, so a title containing '&' or '=' stays whole.
+            var navigationParams = new NavigationParameters { { "nodeId", message.NodeId }, { "nodeTitle", message.NodeTitle }, { "nodeGroupName", message.NodeGroupName } };
             await _navigationService.NavigateAsync("BaseNavigationPage/MasterCarousel", navigationParams);
         }
 
         private async void HandleContentNavigation(ContentNavigationAndPositionMessage message)
         {
-            var navigationParams = new NavigationParameters($"nodeId={message.NodeId}&nodeTitle={message.NodeTitle}&positionNodeId={message.NodeIdForPosition}");
+            var navigationParams = new NavigationParameters { { "nodeId", message.NodeId }, { "nodeTitle", message.NodeTitle }, { "positionNodeId", message.NodeIdForPosition } };
             await _navigationService.NavigateAsync("BaseNavigationPage/MasterCarousel", navigationParams);
         }
 

@@ -116,14 +116,15 @@ namespace BRINOFEN.Base.ViewModels.Web
                     string url = (string)parameters["url"];
                     if (Application.Current.Resources["RootParentId"] == (object)"DED61579-D9E8-470D-862E-0EF88E9283E4")
                     {
-                        // For this root id, SourceUrl is only set when the link matches one of
+                        // For this root id, SourceUrl is only set when the link's host is one of
                         // these hosts and a stored access token exists; otherwise it keeps its
                         // previous value.
-                        if ((url.Contains(@".publisher.example") || url.Contains(@"dx.doi.org")) && Application.Current.Properties.ContainsKey("UserAccessToken"))
+                        var host = Uri.TryCreate(url, UriKind.Absolute, out var uri) ? uri.Host : string.Empty;
+                        if ((host.EndsWith(@".publisher.example") || host == @"dx.doi.org") && Application.Current.Properties.ContainsKey("UserAccessToken"))
                         {
                             // "[amp]" stands in for ampersands inside the passed url and is turned
-                            // back into "&" before the login token is appended.
-                            this.SourceUrl = ((string)parameters["url"]).Replace(@"[amp]", "&") + @"?login=" + Application.Current.Properties["UserAccessToken"]?.ToString();
+                            // back into "&" before the login token is appended to its query.
+                            this.SourceUrl = ((string)parameters["url"]).Replace(@"[amp]", "&") + (url.Contains("?") ? "&" : "?") + @"login=" + Application.Current.Properties["UserAccessToken"]?.ToString();
                         }
                     }
                     else

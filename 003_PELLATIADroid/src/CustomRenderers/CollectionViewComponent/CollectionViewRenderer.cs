@@ -54,7 +54,7 @@ namespace PELLATIA.Droid.CustomRenderers.CollectionViewComponent
                 recyclerView.NestedScrollingEnabled = false;
                 GridLayoutManager layoutManager = new GridLayoutManager(global::Android.App.Application.Context, columns);
                 recyclerView.SetLayoutManager(layoutManager);
-                CollectionAdapter collectionView = new CollectionAdapter(v, false, v.OnClickListener);
+                CollectionAdapter collectionView = new CollectionAdapter(v, v.CanSelectItems, v.OnClickListener);
                 recyclerView.SetAdapter(collectionView);
                 recyclerView.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                 // The 50-pixel bottom padding together with SetClipToPadding(false) lets the last

@@ -32,6 +32,7 @@ namespace PELLATIA.Droid.CustomRenderers.UIControls
         protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.Button> e)
         {
             base.OnElementChanged(e);
+            if (e.NewElement == null) return;
 
             var button = this.Element as global::Xamarin.Forms.Button;
 

@@ -125,7 +125,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.Cpd
             {
                 parameters.Add(CpdOptionsPageViewModel.KEY_ARTICLE_ID, ArticleId);
             }
-            _navigationService.ClearPopupStackAsync(null, false);
+            await _navigationService.ClearPopupStackAsync(null, false);
             await _navigationService.NavigateAsync("GenericFormPage", parameters);
         }
         #endregion

@@ -107,6 +107,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
 
 		private async void DoLogin()
 		{
+            LoginIsEnabled = false;
             LoginButtonText = "LOGGING IN...";
 		    LoginColor = (Color)Application.Current.Resources["baseAppColorPale"];
 
@@ -141,7 +142,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
 
             if ((bool)Application.Current.Resources["ShouldOpenSupportLink"])
             {
-				NavigationParameters parametersExternalWebContentPage = new NavigationParameters($"url={url}");
+				NavigationParameters parametersExternalWebContentPage = new NavigationParameters { { "url", url } };
 
 				await _navigationService.NavigateAsync("ExternalWebContentPage", parametersExternalWebContentPage);
                 return;

@@ -155,6 +155,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
 
         private async void DoLogin()
         {
+            LoginIsEnabled = false;
             LoginButtonText = "Logging in...";
             LoginColor = (Color)Application.Current.Resources["baseAppColorPale"];
 
@@ -183,7 +184,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
             }
             if ((bool)Application.Current.Resources["ShouldOpenSupportLink"])
             {
-                var navigationParameters = new NavigationParameters("url=" + url);
+                var navigationParameters = new NavigationParameters { { "url", url } };
                 await _navigationService.NavigateAsync("ExternalWebContentPage", navigationParameters);
                 return;
             }

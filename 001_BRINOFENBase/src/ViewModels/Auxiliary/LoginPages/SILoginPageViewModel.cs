@@ -90,6 +90,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
                             LastAuth = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fffffff"),
                             UserEmail = string.Empty,
                             RpsMembershipId = string.Empty,
+                            UserToken = authResponse.UserToken,
                             LoginType = authResponse.LoginType,
                             PermissionList = string.Join("_", userStatus.Permissions)
                         };

@@ -208,7 +208,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
             }
 
             var firstCut = inputHtml.Substring(inputHtml.IndexOf(":") + 1);
-            var secondCut = firstCut.Substring(0, firstCut.LastIndexOf("}")).Trim();
+            var secondCut = firstCut.Substring(0, Math.Max(firstCut.LastIndexOf("}"), 0)).Trim();
 
             if (!string.IsNullOrWhiteSpace(secondCut))
             {
@@ -274,8 +274,9 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await _errorLog.PostErrorMessage(_contentRepository, ex.Message, ex.StackTrace);
             }
         }
 

@@ -81,6 +81,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.MemberCardPages
             _errorLog = errorLog; 
 
 			ClosePage = new DelegateCommand(DoClosePage);
+			GoToRegister = new DelegateCommand(DoGoToRegister);
         }
 
 		private void DoGoToRegister()
@@ -105,6 +106,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.MemberCardPages
 			if (string.IsNullOrWhiteSpace(permissionList))
 			{
 				IsMember = false;
+				IsNotMember = true;
 				return;
 			}
 

@@ -130,7 +130,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.User
             try
             {
                 // A null user or non-numeric CPDYear throws here; the error is logged and step two
-                // then opens with whatever title and message were set before.
+                // then tells the user that the year could not be started.
                 var year = int.Parse(user.CPDYear);
 
                 year += 1;
@@ -155,6 +155,8 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.User
             }
             catch (Exception ex)
             {
+                SecondStepTitle = "Unable to start new CPD year";
+                SecondStepMessage = "We couldn't start your new CPD year.";
                 await _errorLog.PostErrorMessage(_contentRepository, ex.Message, ex.StackTrace);
             }
 
