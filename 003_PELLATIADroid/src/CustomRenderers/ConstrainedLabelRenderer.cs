@@ -20,8 +20,7 @@ namespace PELLATIA.Droid.CustomRenderers
             // Assumes the element is a ConstrainedLabel; any other Label makes label null and
             // throws.
             var label = Element as ConstrainedLabel;
-            int mMaxLine = label.MaxLines;
-            Control.SetMaxLines(mMaxLine);   
+            Control.SetMaxLines(label.MaxLines);
         }
     }
 }

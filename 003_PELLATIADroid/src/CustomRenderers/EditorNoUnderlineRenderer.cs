@@ -24,7 +24,7 @@ namespace PELLATIA.Droid.CustomRenderers
             {
                 // A transparent background drawable removes the default underline.
                 GradientDrawable gd = new GradientDrawable();
-                gd.SetColor((int)Android.Graphics.Color.Transparent);
+                gd.SetColor(Android.Graphics.Color.Transparent);
                 Control.SetBackground(gd);
                 // The editor always shows at least five lines, even when empty.
                 Control.SetMinLines(5);

@@ -26,7 +26,7 @@ namespace PELLATIA.Droid.CustomRenderers
             if (Control != null)
             {
                 GradientDrawable gd = new GradientDrawable();
-                gd.SetColor((int)Android.Graphics.Color.Transparent);
+                gd.SetColor(Android.Graphics.Color.Transparent);
                 Control.SetBackground(gd);
                 Control.SetRawInputType(Control.InputType | InputTypes.TextFlagNoSuggestions);
                 Control.SetHintTextColor(popupHintColor.ToAndroid());

@@ -68,7 +68,7 @@ namespace PELLATIA.Droid.CustomRenderers
 
             var evt = e.Event;
 
-            oldScroll = (int)ScrollY;
+            oldScroll = ScrollY;
             // Masking drops the pointer index, so multi-touch actions still match Down and Move.
             var current = evt.Action & MotionEventActions.Mask;
 

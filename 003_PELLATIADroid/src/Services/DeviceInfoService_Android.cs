@@ -8,8 +8,7 @@ namespace PELLATIA.Droid.Services
         public string GetDeviceName()
         {
             // Build.Model is the model string reported by the device, not a user-chosen name.
-            string deviceName = Build.Model;
-            return deviceName;
+            return Build.Model;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace PELLATIA.Droid.CustomRenderers.CarouselViewControl
         {
             Xamarin.Forms.Platform.Android.Platform.SetRenderer(view, Xamarin.Forms.Platform.Android.Platform.CreateRenderer(view));
             var vre = Xamarin.Forms.Platform.Android.Platform.GetRenderer(view);
-            var viewGroup = (AndroidViewGroup)vre.ViewGroup;
+            var viewGroup = vre.ViewGroup;
 
             vre.Tracker.UpdateLayout();
 

@@ -41,7 +41,7 @@ namespace PELLATIA.Droid.CustomRenderers.CollectionViewComponent
             var node = view.Items[position];
             cell.Title.Text = node.Title;
             cell.SubTitle.Text = node.SubTitle;
-            cell.DownloadedImageOverlayPath.Visibility = node.IsDownloaded ? ViewStates.Visible : ViewStates.Gone;
+            cell.DownloadedImageOverlay.Visibility = node.IsDownloaded ? ViewStates.Visible : ViewStates.Gone;
         }
 
         void OnItemClick(object sender, int position)

@@ -18,7 +18,7 @@ namespace PELLATIA.Droid.CustomRenderers.CollectionViewComponent
     public class CollectionViewHolder : RecyclerView.ViewHolder
     {
         public ImageViewAsync Image { get; private set; }
-        public ImageViewAsync DownloadedImageOverlayPath { get; private set; }
+        public ImageViewAsync DownloadedImageOverlay { get; private set; }
         public TextView SectionTitle { get; private set; }
         public TextView Title { get; private set; }
         public TextView SubTitle { get; private set; }
@@ -33,7 +33,7 @@ namespace PELLATIA.Droid.CustomRenderers.CollectionViewComponent
             Title = itemView.FindViewById<TextView>(Resource.Id.text);
             SubTitle = itemView.FindViewById<TextView>(Resource.Id.subtitleText);
             Image = itemView.FindViewById<ImageViewAsync>(Resource.Id.cropImageView);
-            DownloadedImageOverlayPath = itemView.FindViewById<ImageViewAsync>(Resource.Id.image);
+            DownloadedImageOverlay = itemView.FindViewById<ImageViewAsync>(Resource.Id.image);
             ItemClickAction = listener;
             ActorSelectBtnClickAction = buttonClickListener;
             // Removing the handler before adding it keeps a single subscription, so one tap never
@@ -51,14 +51,14 @@ namespace PELLATIA.Droid.CustomRenderers.CollectionViewComponent
             SubTitle.Visibility = BRINOFEN.Base.Infrastructure.MXConstants.TEMPLATE_HAS_SUBTITLE ? ViewStates.Visible : ViewStates.Gone;
         }
 
-        void OnItemClick(object sender, EventArgs position)
+        void OnItemClick(object sender, EventArgs e)
         {
             // Position is read when the tap happens, so it reflects where the holder sits at that
             // moment; a null ItemClickAction throws here.
             ItemClickAction(sender, Position);
         }
 
-        void OnActorSelectBtnClick(object sender, EventArgs position)
+        void OnActorSelectBtnClick(object sender, EventArgs e)
         {
             ActorSelectBtnClickAction(sender, Position);
         }

@@ -37,7 +37,7 @@ namespace PELLATIA.Droid.CustomRenderers.CollectionViewComponent
             if (e.NewElement != null)
             {
 
-                CollectionView v = (CollectionView)e.NewElement;
+                CollectionView v = e.NewElement;
 
                 DisplayMetrics metrics = this.Resources.DisplayMetrics;
                 var widthInDp = ConvertPixelsToDp(metrics.WidthPixels);
@@ -54,8 +54,8 @@ namespace PELLATIA.Droid.CustomRenderers.CollectionViewComponent
                 recyclerView.NestedScrollingEnabled = false;
                 GridLayoutManager layoutManager = new GridLayoutManager(global::Android.App.Application.Context, columns);
                 recyclerView.SetLayoutManager(layoutManager);
-                CollectionAdapter collectionView = new CollectionAdapter(v, v.CanSelectItems, v.OnClickListener);
-                recyclerView.SetAdapter(collectionView);
+                CollectionAdapter adapter = new CollectionAdapter(v, v.CanSelectItems, v.OnClickListener);
+                recyclerView.SetAdapter(adapter);
                 recyclerView.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                 // The 50-pixel bottom padding together with SetClipToPadding(false) lets the last
                 // row scroll clear of the bottom edge while items still draw inside the padding.
@@ -64,7 +64,7 @@ namespace PELLATIA.Droid.CustomRenderers.CollectionViewComponent
 
                 SetNativeControl(recyclerView);
 
-                collectionView = null;
+                adapter = null;
                 recyclerView = null;
                 layoutManager = null;
 
@@ -78,8 +78,7 @@ namespace PELLATIA.Droid.CustomRenderers.CollectionViewComponent
 
         int ConvertPixelsToDp(float pixelValue)
         {
-            var dp = (int)((pixelValue) / this.Resources.DisplayMetrics.Density);
-            return dp;
+            return (int)(pixelValue / this.Resources.DisplayMetrics.Density);
         }
 
 
@@ -89,19 +88,19 @@ namespace PELLATIA.Droid.CustomRenderers.CollectionViewComponent
 
             if (e.PropertyName == CollectionView.ItemsProperty.PropertyName)
             {
-                CollectionView v = (CollectionView)this.Element;
-                CollectionAdapter collectionView = new CollectionAdapter(v, v.CanSelectItems, v.OnClickListener);
+                CollectionView v = this.Element;
+                CollectionAdapter adapter = new CollectionAdapter(v, v.CanSelectItems, v.OnClickListener);
                 // The adapter is cleared before the new one is set, so the grid rebuilds every
                 // cell from the new item list.
                 Control.SetAdapter(null);
-                Control.SetAdapter(collectionView);
-                collectionView = null;
+                Control.SetAdapter(adapter);
+                adapter = null;
                 GC.Collect();
             }
 
             else if (e.PropertyName == CollectionView.ColumnsCountProperty.PropertyName || e.PropertyName == CollectionView.CollectionWidthProperty.PropertyName)
             {
-                CollectionView v = (CollectionView)this.Element;
+                CollectionView v = this.Element;
                 GridLayoutManager layoutManager = new GridLayoutManager(global::Android.App.Application.Context, v.ColumnsCount);
                 v.CellHeight = (int)MXGlobalInfo.GetInstance().CalculateSingleItemHeight(v.ColumnsCount, v.CellType, v.ImageAspect);
                 Control.SetLayoutManager(null);

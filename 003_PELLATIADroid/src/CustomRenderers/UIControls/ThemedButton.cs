@@ -22,7 +22,7 @@ namespace PELLATIA.Droid.CustomRenderers.UIControls
         {
             base.OnElementPropertyChanged(sender, e);
 
-            var button = this.Element as global::Xamarin.Forms.Button;
+            var button = this.Element;
 
             // Background is reapplied on every property change so platform updates do not override
             // it.
@@ -34,7 +34,7 @@ namespace PELLATIA.Droid.CustomRenderers.UIControls
             base.OnElementChanged(e);
             if (e.NewElement == null) return;
 
-            var button = this.Element as global::Xamarin.Forms.Button;
+            var button = this.Element;
 
             this.Control.SetAllCaps(false);
             // Clearing the animator removes the default press elevation and shadow.
