@@ -130,10 +130,10 @@ namespace BRINOFEN.Base
                            ORDER BY f.PublishedDate DESC
                            LIMIT 1";
 
-            var foldres = baseRepo.GetQuery<Folder>(query);
-            if (foldres != null && foldres.Count > 0)
+            var folders = baseRepo.GetQuery<Folder>(query);
+            if (folders != null && folders.Count > 0)
             {
-                return foldres.FirstOrDefault();
+                return folders.FirstOrDefault();
             }
             return null;
         }
@@ -1061,7 +1061,7 @@ namespace BRINOFEN.Base
         /// be associated with them specifically
         /// </summary>
         /// <returns></returns>
-        public async Task<List<UserContent>> GetAllUnsyncedNewUserContnetRecords(string userId)
+        public async Task<List<UserContent>> GetAllUnsyncedNewUserContentRecords(string userId)
         {
             string query = $"SELECT * FROM UserContent a WHERE a.UserId = '{userId}' AND a.Id LIKE '-%'";
             return await baseRepoAsync.GetQueryAsync<UserContent>(query);
@@ -1091,8 +1091,8 @@ namespace BRINOFEN.Base
             baseRepo.DeleteValue(content);
         }
 
-        public void DeleteAllUserContent(List<UserContent> contenTList) {
-            foreach(var content in contenTList)
+        public void DeleteAllUserContent(List<UserContent> contentList) {
+            foreach(var content in contentList)
             {
                 baseRepo.DeleteValue(content);
             }

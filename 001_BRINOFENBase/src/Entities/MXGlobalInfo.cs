@@ -14,7 +14,7 @@ namespace BRINOFEN.Base.Entities
 
 		public static MXGlobalInfo GetInstance() => _instance ??= new MXGlobalInfo();
 
-		public int CalculateColletctionViewColumns(int itemCount, string cellType) =>
+		public int CalculateCollectionViewColumns(int itemCount, string cellType) =>
 			cellType == "feed" ? 1 : Math.Max(1, Math.Min(2, itemCount));
 
 		/// <summary>

@@ -10,7 +10,7 @@ namespace BRINOFEN.Base.Infrastructure
         public const bool TEMPLATE_HAS_SUBTITLE = true;
 
         /// <summary>
-        /// Markers of links that the app handles itself (see ArticleHtml.HadleSpecialLinkBehavior).
+        /// Markers of links that the app handles itself (see ArticleHtml.HandleSpecialLinkBehavior).
         /// </summary>
         public static readonly string[] SPECIAL_BEHAVIOR_LINKS =
             { "videoLink", "mailto:", "http://", "https://", "localReference_", "imageGalleryHref" };

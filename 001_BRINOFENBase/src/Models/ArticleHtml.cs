@@ -21,8 +21,8 @@ namespace BRINOFEN.Base.Models
         IEventAggregator _eventAggregator;
         IFileAccessService _fileAccessService;
 
-        public EventHandler<WebNavigatingEventArgs> NavigationEvenHandler;
-        public EventHandler<WebLinkClickedEventArgs> LinkClickedEvenHandler;
+        public EventHandler<WebNavigatingEventArgs> NavigationEventHandler;
+        public EventHandler<WebLinkClickedEventArgs> LinkClickedEventHandler;
         public ArticleHtml()
         {
 
@@ -81,8 +81,8 @@ namespace BRINOFEN.Base.Models
         {
             if (Myself != null)
             {
-                Myself.Navigating -= NavigationEvenHandler;
-                NavigationEvenHandler = null;
+                Myself.Navigating -= NavigationEventHandler;
+                NavigationEventHandler = null;
             }
         }
 
@@ -107,28 +107,28 @@ namespace BRINOFEN.Base.Models
             // report clicks through LinkClickedEvent.
             if (Device.RuntimePlatform == "iOS")
             {
-                if (NavigationEvenHandler != null)
+                if (NavigationEventHandler != null)
                 {
-                    var allRefferences = NavigationEvenHandler.GetInvocationList();                    
+                    var allRefferences = NavigationEventHandler.GetInvocationList();                    
                 }
 
-                // Each call to LoadSelf adds another lambda, so NavigationEvenHandler keeps
+                // Each call to LoadSelf adds another lambda, so NavigationEventHandler keeps
                 // growing until CleanupEvents clears it.
-                NavigationEvenHandler += (sender, e) =>
+                NavigationEventHandler += (sender, e) =>
                 {
                     OnNavigatingHandler(sender, e);
                 };
 
-                webView.Navigating += NavigationEvenHandler;
+                webView.Navigating += NavigationEventHandler;
 
             } else {
-                LinkClickedEvenHandler += (sender, e) =>
+                LinkClickedEventHandler += (sender, e) =>
                 {
                     LinkClickedHandler(e);
                 };
 
                 // The private method is subscribed directly, so the lambda added to
-                // LinkClickedEvenHandler above is never invoked by the web view.
+                // LinkClickedEventHandler above is never invoked by the web view.
                 webView.LinkClickedEvent += LinkClickedHandler;
             }
 
@@ -179,7 +179,7 @@ namespace BRINOFEN.Base.Models
             // SPECIAL_BEHAVIOR_LINKS are handled.
             if (MXConstants.SPECIAL_BEHAVIOR_LINKS.Any(x => args.Link.Contains(x)))
             {
-                HadleSpecialLinkBehavior(args.Link);
+                HandleSpecialLinkBehavior(args.Link);
             }
         }
 
@@ -190,11 +190,11 @@ namespace BRINOFEN.Base.Models
                 // Cancelling keeps the web view on the article while the app handles the link
                 // itself.
                 e.Cancel = true;
-                HadleSpecialLinkBehavior(e.Url);
+                HandleSpecialLinkBehavior(e.Url);
             }
         }
 
-        void HadleSpecialLinkBehavior(string link)
+        void HandleSpecialLinkBehavior(string link)
         {
             // Links to forms.zohopublic.com are ignored here even when they match a special
             // marker.
@@ -318,11 +318,11 @@ namespace BRINOFEN.Base.Models
             }
         }
 
-        void RegisteredAction(bool showCustonNavBar)
+        void RegisteredAction(bool showCustomNavBar)
         {
             // Forwards the web view's request to show or hide the custom navigation bar to
             // MessagingCenter subscribers.
-            MessagingCenter.Send(this, "ScrollMessage", showCustonNavBar);
+            MessagingCenter.Send(this, "ScrollMessage", showCustomNavBar);
         }
     }
 }

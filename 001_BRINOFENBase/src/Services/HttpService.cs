@@ -27,10 +27,10 @@ namespace BRINOFEN.Base.Services
 
 		public HttpService(
 			IErrorLog errorLog,
-			Repository contentRerpository)
+			Repository contentRepository)
 		{
 			_errorLog = errorLog;
-			_contentRepository = contentRerpository;
+			_contentRepository = contentRepository;
 		}
 
 		public async Task<string> ManagedDownloadFilePost(

@@ -105,12 +105,12 @@ namespace BRINOFEN.Base.ViewModels
 			if (string.IsNullOrWhiteSpace(newUnitCount))
 				return;
 
-			int parcedValue = 0;
+			int parsedValue = 0;
 
 			// int.TryParse rejects decimals, so "2.5" is ignored rather than rounded.
-			if (int.TryParse(newUnitCount, out parcedValue))
+			if (int.TryParse(newUnitCount, out parsedValue))
 			{
-				UnitsCount = parcedValue;
+				UnitsCount = parsedValue;
 				CalculateCPDPoints();
 			}
 		}
@@ -132,11 +132,11 @@ namespace BRINOFEN.Base.ViewModels
 			if (string.IsNullOrWhiteSpace(newUnitCount))
 				return;
 
-			int parcedValue = 0;
+			int parsedValue = 0;
 
-			if (int.TryParse(newUnitCount, out parcedValue))
+			if (int.TryParse(newUnitCount, out parsedValue))
 			{
-				Points = parcedValue * CPDPointsMultiplier;
+				Points = parsedValue * CPDPointsMultiplier;
 			}
 		}
 	}

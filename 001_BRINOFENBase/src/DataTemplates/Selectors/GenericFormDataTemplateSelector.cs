@@ -20,8 +20,8 @@ namespace BRINOFEN.Base.DataTemplates.Selectors
 		{
 			// The cast throws if the item is not a FormQuestion, and a null item fails when
 			// InputType is read.
-			var formQList = (FormQuestion)item;
-			var inputType = formQList.InputType;
+			var question = (FormQuestion)item;
+			var inputType = question.InputType;
 			// Matches are exact and case-sensitive; a template property left unset returns null
 			// for its type.
 			if (inputType == "ShortText")

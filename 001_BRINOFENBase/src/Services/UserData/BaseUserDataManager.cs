@@ -44,7 +44,7 @@ namespace BRINOFEN.Base.Services.UserData
 			try
 			{
 				var http = new HttpService(_errorLog, _contentRepository);
-				var changed = (await _contentRepository.GetAllUnsyncedNewUserContnetRecords(user.Id)).Concat(_contentRepository.GetDeletedUserContent(user.Id)).ToList();
+				var changed = (await _contentRepository.GetAllUnsyncedNewUserContentRecords(user.Id)).Concat(_contentRepository.GetDeletedUserContent(user.Id)).ToList();
 				if (changed.Count > 0)
 				{
 					var payload = JsonConvert.SerializeObject(new { UserId = user.Id, UserContent = changed });

@@ -33,7 +33,7 @@ namespace BRINOFEN.Base.ViewModels.MasterDetailRoot
 
 		public const string PAGE_NAME = "InitialDataLoadingPage";
 
-		private readonly string _inAppPurchse = "InAppPurchse";
+		private readonly string _inAppPurchase = "InAppPurchse";
 		private int _position;
 		private string _buttonText;
 		private ObservableCollection<NodeBase> _items;

@@ -117,9 +117,9 @@ namespace BRINOFEN.Base.ViewModels.MasterDetailRoot
         /// Position 0 always allows the swipe gesture; at other positions it stays enabled only
         /// while the menu is shown, and is off when the main page is not a MasterDetailPage.
         /// </summary>
-        private void HandleToggleIsGestureEnabled(CarouselPositionMessage mesage)
+        private void HandleToggleIsGestureEnabled(CarouselPositionMessage message)
         {
-            if (mesage.CarouselPosition == 0)
+            if (message.CarouselPosition == 0)
             {
                 IsGestureEnabled = true;
             }

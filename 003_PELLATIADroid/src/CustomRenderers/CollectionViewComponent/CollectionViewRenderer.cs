@@ -44,7 +44,7 @@ namespace PELLATIA.Droid.CustomRenderers.CollectionViewComponent
                 var heightInDp = ConvertPixelsToDp(metrics.HeightPixels);
                 // Columns are computed from the item count and cell type, and the cell height is
                 // then derived from those columns, so the columns must be known first.
-                int columns = MXGlobalInfo.GetInstance().CalculateColletctionViewColumns(v.Items.Count, v.CellType);
+                int columns = MXGlobalInfo.GetInstance().CalculateCollectionViewColumns(v.Items.Count, v.CellType);
                 v.CellHeight = (int)MXGlobalInfo.GetInstance().CalculateSingleItemHeight(columns, v.CellType, v.ImageAspect);
                 // The RecyclerView is built from the application context instead of the renderer's
                 // context.
