@@ -212,8 +212,7 @@ namespace BRINOFEN.Base
         public ArticleHtml GetFirstArticleFromIssue(string nodeId)
         {
             var structure = GetStructure(nodeId);
-            var article = structure == null ? null : GetArticleHtml(structure.NodeId);
-            return article;
+            return structure == null ? null : GetArticleHtml(structure.NodeId);
         }
 
         public ArticleHtml GetLatestArticleFromIssue(string parentId)
@@ -953,8 +952,7 @@ namespace BRINOFEN.Base
 
         public bool ClearAppRateTrack() {
             string query = "DELETE FROM Settings WHERE key = 'UserActionOpenApp'";
-            var result = baseRepo.ExecuteScalarCommand(query);
-            return result;
+            return baseRepo.ExecuteScalarCommand(query);
         }
 
         public async Task SetSettingsKeyAndValue(string key, string value) {
@@ -1077,8 +1075,7 @@ namespace BRINOFEN.Base
         public async Task<bool> UpdateUserPermissionListAsync(string userId, string permissionList)
         {
             var query = "UPDATE User SET PermissionList = '" + EscapeSql(permissionList) + "' WHERE Id = '" + userId + "'";
-            var result = await ExecuteSQLCommandAsync(query);
-            return result;
+            return await ExecuteSQLCommandAsync(query);
         }
 
         public void SaveUserContent(UserContent userContent)
@@ -1313,19 +1310,19 @@ namespace BRINOFEN.Base
                 return 0;
             }
 
-            List<int> listInt = new List<int>();
+            List<int> versions = new List<int>();
             foreach(var setting in settings)
             {
-                var num = 0;
-                if(int.TryParse(setting.Value, out num))
+                var version = 0;
+                if(int.TryParse(setting.Value, out version))
                 {
-                    listInt.Add(num);
+                    versions.Add(version);
                 }
             }
 
-            if(listInt.Count > 0)
+            if(versions.Count > 0)
             {
-                return listInt.Min();
+                return versions.Min();
             }
             return 0;
         }
@@ -1400,8 +1397,7 @@ namespace BRINOFEN.Base
         public async Task<List<ErrorLogModel>> GetLocalErrorLogAsync()
         {
             string query = $"SELECT * FROM ErrorLog";
-            var errorLogs = await baseRepoAsync.GetQueryAsync<ErrorLogModel>(query);
-            return errorLogs;
+            return await baseRepoAsync.GetQueryAsync<ErrorLogModel>(query);
         }
         #endregion
     }

@@ -383,10 +383,8 @@ namespace BRINOFEN.Base.Services
 				{
 					if (response.IsSuccessStatusCode)
 					{
-						UserStatusResponse sr = JsonConvert.DeserializeObject<UserStatusResponse>(
+						return JsonConvert.DeserializeObject<UserStatusResponse>(
 							await response.Content.ReadAsStringAsync());
-
-						return sr;
 					}
 					else
 					{

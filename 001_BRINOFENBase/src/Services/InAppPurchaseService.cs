@@ -30,8 +30,7 @@ namespace BRINOFEN.Base.Services
 
 				if (purchases != null && purchases.Any(p => p.ProductId == productId))
 				{
-					var thePurchase = purchases.FirstOrDefault(p => p.ProductId == productId);
-					return thePurchase;
+					return purchases.FirstOrDefault(p => p.ProductId == productId);
 				}
 				return null;
 			}

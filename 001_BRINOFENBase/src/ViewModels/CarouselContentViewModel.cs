@@ -43,8 +43,7 @@ namespace BRINOFEN.Base.ViewModels
             // Builds 500 separate ArticleHtml instances that all share Id "6".
             for (int i = 0; i < 500; i++)
             {
-                NodeBase article5 = new ArticleHtml() { Id = "6" };
-                pages.Add(article5);
+                pages.Add(new ArticleHtml() { Id = "6" });
             }
 
             Pages = pages;

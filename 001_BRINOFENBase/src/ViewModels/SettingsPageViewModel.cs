@@ -223,9 +223,7 @@ namespace BRINOFEN.Base.ViewModels
 
         private void GetAppInfo()
         {
-            var info = appVersionProvider.AppVersion;
-
-            AppVersion = info;
+            AppVersion = appVersionProvider.AppVersion;
         }
 
         /// <summary>

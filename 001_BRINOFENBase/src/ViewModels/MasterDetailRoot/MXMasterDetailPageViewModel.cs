@@ -107,7 +107,7 @@ namespace BRINOFEN.Base.ViewModels.MasterDetailRoot
         /// </summary>
         public void ManageIsGestureEnabled()
         {
-            if (Application.Current.MainPage is MasterDetailPage masterDetail && masterDetail is MasterDetailPage page && !page.IsPresented)
+            if (Application.Current.MainPage is MasterDetailPage page && !page.IsPresented)
             {
                 _eventAggregator.GetEvent<ShouldGestureBeEnabledInsideCarousel>().Publish();
             }
@@ -129,7 +129,7 @@ namespace BRINOFEN.Base.ViewModels.MasterDetailRoot
 
                 if (mainPage != null)
                 {
-                    if (mainPage is MasterDetailPage page && page.IsPresented)
+                    if (mainPage.IsPresented)
                     {
                         IsGestureEnabled = true;
                     }
@@ -154,10 +154,7 @@ namespace BRINOFEN.Base.ViewModels.MasterDetailRoot
 
             if (mainPage != null)
             {
-                if (mainPage is MasterDetailPage detailPage)
-                {
-                    detailPage.IsPresented = shouldBePresented;
-                }
+                mainPage.IsPresented = shouldBePresented;
             }
         }
 

@@ -124,12 +124,12 @@ namespace BRINOFEN.Base.ViewModels.Web
                         {
                             // "[amp]" stands in for ampersands inside the passed url and is turned
                             // back into "&" before the login token is appended to its query.
-                            this.SourceUrl = ((string)parameters["url"]).Replace(@"[amp]", "&") + (url.Contains("?") ? "&" : "?") + @"login=" + Application.Current.Properties["UserAccessToken"]?.ToString();
+                            this.SourceUrl = url.Replace(@"[amp]", "&") + (url.Contains("?") ? "&" : "?") + @"login=" + Application.Current.Properties["UserAccessToken"]?.ToString();
                         }
                     }
                     else
                     {
-                        this.SourceUrl = (string)parameters["url"];
+                        this.SourceUrl = url;
                     }
 
                     PushEvent();

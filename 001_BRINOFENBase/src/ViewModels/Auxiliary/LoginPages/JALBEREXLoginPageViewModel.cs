@@ -212,7 +212,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
 
         private AuthResponse CreateInAppPurchaseUser(InAppBillingPurchase inAppPurchase)
 		{
-			var authResponse = new AuthResponse()
+			return new AuthResponse()
 			{
 				UserId = "inapp-purchase-user-" + Guid.NewGuid().ToString(),
 				LoginType = "InAppPurchse",
@@ -220,8 +220,6 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
 				UserToken = inAppPurchase.PurchaseToken,
 				Status = 1
 			};
-
-			return authResponse;
 		}
 
         private async void OnSuccess(AuthResponse result)

@@ -71,8 +71,8 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
                         errorParams.Add("key_title", "Invalid subscription");
 
                         errorParams.Add("HasPrimaryAction", true);
-                        errorParams.Add("PrimaryActionTitle", (string)"info@guild.example");
-                        errorParams.Add("PrimaryActionParameter", (string)"info@guild.example");
+                        errorParams.Add("PrimaryActionTitle", "info@guild.example");
+                        errorParams.Add("PrimaryActionParameter", "info@guild.example");
 
                         PushEvent(false);
                         await _navigationService.NavigateAsync("GenericInfoPage", errorParams);

@@ -140,8 +140,8 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
                     errorParams.Add("key_title", "Invalid subscription");
 
                     errorParams.Add("HasPrimaryAction", true);
-                    errorParams.Add("PrimaryActionTitle", (string)"info@society.example");
-                    errorParams.Add("PrimaryActionParameter", (string)"info@society.example");
+                    errorParams.Add("PrimaryActionTitle", "info@society.example");
+                    errorParams.Add("PrimaryActionParameter", "info@society.example");
 
                     PushEvent(false);
                     await _navigationService.NavigateAsync("GenericInfoPage", errorParams);
