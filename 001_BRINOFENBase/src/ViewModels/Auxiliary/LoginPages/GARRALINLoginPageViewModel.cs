@@ -65,7 +65,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
             var currentUser = new AppUser()
             {
                 Id = authResponse.UserId,
-                IsAuthorized = (authResponse.Status == 1),
+                IsAuthorized = (authResponse.Status == (int)AuthStatus.StatusTypes.LIVE),
                 IsCurrentUser = true,
                 LastAuth = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fffffff"),
                 UserEmail = string.Empty,

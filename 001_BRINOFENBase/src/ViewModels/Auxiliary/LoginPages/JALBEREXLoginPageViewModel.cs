@@ -218,7 +218,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
 				LoginType = "InAppPurchse",
 				Name = "InApp Purchase " + inAppPurchase.ProductId,
 				UserToken = inAppPurchase.PurchaseToken,
-				Status = 1
+				Status = (long)AuthStatus.StatusTypes.LIVE
 			};
 		}
 
@@ -270,7 +270,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
                 return;
             }
 
-            if (result.Status != 1)
+            if (result.Status != (int)AuthStatus.StatusTypes.LIVE)
             {
                 NavigationParameters notSubscribedParameters = new NavigationParameters()
                 {
@@ -291,7 +291,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
             AppUser user = new AppUser()
             {
                 Id = result.UserId,
-                IsAuthorized = result.Status == 1 ? true : false,
+                IsAuthorized = result.Status == (int)AuthStatus.StatusTypes.LIVE,
                 IsCurrentUser = true,
                 LastAuth = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fffffff"),
                 LoginType = result.LoginType,

@@ -130,7 +130,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
             }
 
             // Any status other than 1 is treated as no active subscription, and nothing is saved.
-            if (authResponse.Status != 1)
+            if (authResponse.Status != (int)AuthStatus.StatusTypes.LIVE)
             {
                 var parameters = new NavigationParameters
                     {
@@ -151,7 +151,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
             var currentUser = new AppUser()
             {
                 Id = authResponse.UserId,
-                IsAuthorized = (authResponse.Status == 1),
+                IsAuthorized = (authResponse.Status == (int)AuthStatus.StatusTypes.LIVE),
                 IsCurrentUser = true,
                 LastAuth = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fffffff"),
                 UserEmail = string.Empty,
@@ -206,7 +206,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
                 var authResponse = new AuthResponse()
                 {
                     UserId = sfUserId,
-                    Status = 1,
+                    Status = (long)AuthStatus.StatusTypes.LIVE,
                     LoginType = "anklehigh"
                 };
 

@@ -166,7 +166,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
             }
 
             // Non-1 status shows the subscription error and saves nothing.
-            if (authResponse.Status != 1)
+            if (authResponse.Status != (int)AuthStatus.StatusTypes.LIVE)
             {
                 var parameters = new NavigationParameters
                     {
@@ -186,7 +186,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
             var currentUser = new AppUser()
             {
                 Id = authResponse.UserId,
-                IsAuthorized = (authResponse.Status == 1),
+                IsAuthorized = (authResponse.Status == (int)AuthStatus.StatusTypes.LIVE),
                 IsCurrentUser = true,
                 LastAuth = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fffffff"),
                 UserEmail = string.Empty,
@@ -268,7 +268,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
                 var authResponse = new AuthResponse()
                 {
                     UserId = sfUserId,
-                    Status = 1,
+                    Status = (long)AuthStatus.StatusTypes.LIVE,
                     LoginType = "anklehigh"
                 };
 
