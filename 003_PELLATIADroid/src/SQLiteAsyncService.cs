@@ -21,9 +21,7 @@ namespace PELLATIA.Droid
 
             // storeDateTimeAsTicks must match SQLiteService, or dates written through one
             // connection read back wrong through the other.
-            var conn = new SQLiteAsyncConnection(sqliteFilename, storeDateTimeAsTicks: true);
-
-            return conn;
+            return new SQLiteAsyncConnection(sqliteFilename, storeDateTimeAsTicks: true);
         }
     }
 }

@@ -20,9 +20,7 @@ namespace PELLATIA.Droid
 
             // Keep storeDateTimeAsTicks in step with the async service so both read the same
             // DateTime column format.
-            var conn = new SQLiteConnection(sqliteFilename, storeDateTimeAsTicks: true);
-
-            return conn;
+            return new SQLiteConnection(sqliteFilename, storeDateTimeAsTicks: true);
         }
     }
 }
