@@ -30,7 +30,8 @@ namespace BRINOFEN.Base.Services
 
 				if (purchases != null && purchases.Any(p => p.ProductId == productId))
 				{
-					return purchases.FirstOrDefault(p => p.ProductId == productId);
+					var thePurchase = purchases.FirstOrDefault(p => p.ProductId == productId);
+					return thePurchase;
 				}
 				return null;
 			}

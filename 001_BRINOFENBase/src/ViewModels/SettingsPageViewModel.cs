@@ -359,7 +359,7 @@ namespace BRINOFEN.Base.ViewModels
                 LoginType = "InAppPurchse",
                 Name = $"InApp Purchase {inAppPurchase.ProductId}",
                 UserToken = inAppPurchase.PurchaseToken,
-                Status = (long)AuthStatus.StatusTypes.LIVE
+                Status = 1
             };
 
             var user = _contentRepository.GetInAppPurchaseUser(inAppPurchase.PurchaseToken);
@@ -405,12 +405,12 @@ namespace BRINOFEN.Base.ViewModels
                 return;
             }
 
-            // IsAuthorized is true only for Status LIVE. LastAuth is UTC text in a fixed-width
+            // IsAuthorized is true only for Status == 1. LastAuth is UTC text in a fixed-width
             // format, so comparing these strings orders them by time.
             AppUser appUser = new AppUser
             {
                 Id = result.UserId,
-                IsAuthorized = result.Status == (int)AuthStatus.StatusTypes.LIVE,
+                IsAuthorized = result.Status == 1,
                 IsCurrentUser = true,
                 LastAuth = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fffffff"),
                 LoginType = result.LoginType

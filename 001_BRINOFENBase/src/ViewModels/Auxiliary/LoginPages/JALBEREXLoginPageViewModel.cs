@@ -212,14 +212,16 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
 
         private AuthResponse CreateInAppPurchaseUser(InAppBillingPurchase inAppPurchase)
 		{
-			return new AuthResponse()
+			var authResponse = new AuthResponse()
 			{
 				UserId = "inapp-purchase-user-" + Guid.NewGuid().ToString(),
 				LoginType = "InAppPurchse",
 				Name = "InApp Purchase " + inAppPurchase.ProductId,
 				UserToken = inAppPurchase.PurchaseToken,
-				Status = (long)AuthStatus.StatusTypes.LIVE
+				Status = 1
 			};
+
+			return authResponse;
 		}
 
         private async void OnSuccess(AuthResponse result)
@@ -270,7 +272,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
                 return;
             }
 
-            if (result.Status != (int)AuthStatus.StatusTypes.LIVE)
+            if (result.Status != 1)
             {
                 NavigationParameters notSubscribedParameters = new NavigationParameters()
                 {
@@ -291,7 +293,7 @@ namespace BRINOFEN.Base.ViewModels.Auxiliary.LoginPages
             AppUser user = new AppUser()
             {
                 Id = result.UserId,
-                IsAuthorized = result.Status == (int)AuthStatus.StatusTypes.LIVE,
+                IsAuthorized = result.Status == 1 ? true : false,
                 IsCurrentUser = true,
                 LastAuth = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fffffff"),
                 LoginType = result.LoginType,
